@@ -363,11 +363,11 @@ namespace SacculusStrategy
 				// flag
 				Objects.Add(new Objekt("Flag", "FLAG", imageFlag, Map[31][31]));
 				// lay spell of vision on Guardian's Ark entrance
-				FieldOfVision(Map[31][31], 70, false);
+				FieldOfVision(Map[31][31], 70, false, null);
 				Map[31][31].Shrouded = false;
 				// ... and Prime Calculator Room
 				Map[13][33].Shrouded = false;
-				FieldOfVision(Map[13][33], 17, false);
+				FieldOfVision(Map[13][33], 17, false, null);
 			}
 			
 			// This level has four standing stones. Each one points to the next, and PORTAL4 points

@@ -26,9 +26,9 @@ namespace SacculusStrategy
 
         private List<List<Node>> AnalyseTextMap(string source)
         {
-            // Only "\r\n" separates lines, and blank lines are dropped, so they do not count as
+            // "\r\n" or "\n" separates lines, and blank lines are dropped, so they do not count as
             // map rows. The first line holds "width:height".
-            string[] allLines = source.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] allLines = source.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
             //Read dimensions
             var dims = allLines[0].Split(':');
             int width = int.Parse(dims[0]);

@@ -32,14 +32,14 @@ namespace SacculusStrategy
                 {
                     // The multipliers below scale the unit's Energy into a search budget. For
                     // example, an Aggressive unit with 20 Energy searches up to 40 AR away, while
-                    // an Inactive one searches 0, so it only reacts to an enemy it can reach at no
+                    // an Idle one searches 0, so it only reacts to an enemy it can reach at no
                     // cost.
                     float initiativeFactor = 1;                    //How much of the theoretical AR should be used for traveling
                     List<Node> actionsTakenByEnemy = new List<Node>(); //Nodes where AR was spent by the opponent
 
                     Node opponentUnit = null;
                     //0. setting initiative factor
-                    if (unit.AI.Aitype == AIType.Inactive)
+                    if (unit.AI.Aitype == AIType.Idle)
                     {
                         initiativeFactor = 0f;
                     }

@@ -38,7 +38,7 @@ namespace SacculusStrategy
             // of them can play at a time.
             songInterlude = Content.Load<Song>("Music\\InterludeReal");
             songEpilogue = Content.Load<Song>("Music\\EpilogueReal");
-            songMattWiggers = Content.Load<Song>("Music\\Wandering Theme");
+            songGarnoVio = Content.Load<Song>("Music\\Wandering Theme");
             songPromise = Content.Load<Song>("Music\\Composer - Promise");
             songHonorAndPride = Content.Load<Song>("Music\\Honor and Pride");
             songKingdomFromHere = Content.Load<Song>("Music\\The Kingdom From Here");
@@ -46,7 +46,7 @@ namespace SacculusStrategy
             // MusicLevels picks a fixed track; reordering or inserting shifts which song each
             // index plays. It must be built after the four songs above are loaded, or it would
             // hold nulls.
-            MusicLevels = new List<Song>(new Song[] { songMattWiggers, songKingdomFromHere, songHonorAndPride, songPromise });
+            MusicLevels = new List<Song>(new Song[] { songGarnoVio, songKingdomFromHere, songHonorAndPride, songPromise });
             songMenu = Content.Load<Song>("Music\\Following the Master");
 
             // Voices
@@ -83,33 +83,33 @@ namespace SacculusStrategy
             Logg("Music loaded.");
 
             // Load Map 1 Art
-            imageKevinHouse = Content.Load<Texture2D>("Artist\\house");
-            imageKevinHouseDestroyed = Content.Load<Texture2D>("Artist\\House Destroyed");
+            imageSeldadorHouse = Content.Load<Texture2D>("Artist\\house");
+            imageSeldadorHouseDestroyed = Content.Load<Texture2D>("Artist\\House Destroyed");
             imageDesertHouse = Content.Load<Texture2D>("Tiles\\Sand House 1");
             imageDesertHouse2 = Content.Load<Texture2D>("Tiles\\Sand House 2");
             imageDesertHouse3 = Content.Load<Texture2D>("Tiles\\Sand House 3");
-            imageKevinChurch = Content.Load<Texture2D>("Artist\\Church");
-            imageKevinChurchDestroyed = Content.Load<Texture2D>("Artist\\Church Destroyed");
-            imageKevinRoadH = Content.Load<Texture2D>("Artist\\Road Horizontal");
-            imageKevinRoadV = Content.Load<Texture2D>("Artist\\Road Vertical");
-            imageKevinRoadJU = Content.Load<Texture2D>("Artist\\Road Junction Up");
-            imageKevinRoadJD = Content.Load<Texture2D>("Artist\\Road Junction Down");
+            imageSeldadorChurch = Content.Load<Texture2D>("Artist\\Church");
+            imageSeldadorChurchDestroyed = Content.Load<Texture2D>("Artist\\Church Destroyed");
+            imageSeldadorRoadH = Content.Load<Texture2D>("Artist\\Road Horizontal");
+            imageSeldadorRoadV = Content.Load<Texture2D>("Artist\\Road Vertical");
+            imageSeldadorRoadJU = Content.Load<Texture2D>("Artist\\Road Junction Up");
+            imageSeldadorRoadJD = Content.Load<Texture2D>("Artist\\Road Junction Down");
             imageTrees2 = Content.Load<Texture2D>("Artist\\Trees");
-            imageKevinWater = Content.Load<Texture2D>("Tiles\\Shallow2");
-            imageKevinWater2 = Content.Load<Texture2D>("Tiles\\Deep");
-            imageKevinWater3 = Content.Load<Texture2D>("Tiles\\Impassable");
+            imageSeldadorWater = Content.Load<Texture2D>("Tiles\\Shallow2");
+            imageSeldadorWater2 = Content.Load<Texture2D>("Tiles\\Deep");
+            imageSeldadorWater3 = Content.Load<Texture2D>("Tiles\\Impassable");
             imagePortal = Content.Load<Texture2D>("Artist\\Portal");
             imagePortalLight = Content.Load<Texture2D>("portallight");
             imageSwamp = Content.Load<Texture2D>("Tiles\\swamp");
-            imageAdrienGrass = Content.Load<Texture2D>("Artist\\Grass1");
-            imageAdrienGrass2 = Content.Load<Texture2D>("Artist\\Grass2");
-            imageAdrienGrass3 = Content.Load<Texture2D>("Artist\\Grass3");
+            imageVelrevikGrass = Content.Load<Texture2D>("Artist\\Grass1");
+            imageVelrevikGrass2 = Content.Load<Texture2D>("Artist\\Grass2");
+            imageVelrevikGrass3 = Content.Load<Texture2D>("Artist\\Grass3");
             imageDesert = Content.Load<Texture2D>("Tiles\\Sand 1");
             imageDesert2 = Content.Load<Texture2D>("Tiles\\Sand 2");
             imageDesert3 = Content.Load<Texture2D>("Tiles\\Sand 3");
             imageDesert4 = Content.Load<Texture2D>("Tiles\\Sand 4");
             imageDesertTree = Content.Load<Texture2D>("Tiles\\Sand Tree");
-            imageAdrienGrassFlowers = Content.Load<Texture2D>("Tiles\\GrassFlowers");
+            imageVelrevikGrassFlowers = Content.Load<Texture2D>("Tiles\\GrassFlowers");
             // Grass and cave floor transitions each come as four sides plus four corners, drawn
             // over a tile where its neighbour is a different terrain.
             imageTransitionGrassDown = Content.Load<Texture2D>("Transitions\\Grass Transition Bottom");
@@ -167,15 +167,15 @@ namespace SacculusStrategy
             imageFogLL = Content.Load<Texture2D>("Transitions\\Dark Fog Bottom Left");
             imageFogLR = Content.Load<Texture2D>("Transitions\\Dark Fog Bottom Right");
 
-            imageKevinBorder = Content.Load<Texture2D>("Artist\\Border");
+            imageSeldadorBorder = Content.Load<Texture2D>("Artist\\Border");
             imageCaveWallH = Content.Load<Texture2D>("Artist\\Cave Wall BottomHorizontal");
             imageCaveWallV = Content.Load<Texture2D>("Artist\\Cave Wall Vertical");
             imageCaveWallBlack = Content.Load<Texture2D>("Cave Wall Black");
             imageLava = Content.Load<Texture2D>("Lava");
-            imageKevinCaveFloor = Content.Load<Texture2D>("Artist\\Cave Floor");
-            imageKevinCaveFloor2 = Content.Load<Texture2D>("Tiles\\Cave Floor 2");
-            imageKevinCaveFloor3 = Content.Load<Texture2D>("Tiles\\Cave Floor 3");
-            imageKevinCaveFloor4 = Content.Load<Texture2D>("Tiles\\Cave Floor 4");
+            imageSeldadorCaveFloor = Content.Load<Texture2D>("Artist\\Cave Floor");
+            imageSeldadorCaveFloor2 = Content.Load<Texture2D>("Tiles\\Cave Floor 2");
+            imageSeldadorCaveFloor3 = Content.Load<Texture2D>("Tiles\\Cave Floor 3");
+            imageSeldadorCaveFloor4 = Content.Load<Texture2D>("Tiles\\Cave Floor 4");
 
             // Load interfaces
             imageButtonDifficulty = Content.Load<Texture2D>("Interface\\buttonDifficulty");

@@ -354,7 +354,7 @@ namespace SacculusStrategy {
             {
                 // A missing or unreadable achievements file counts as no achievements, not as an
                 // error.
-                achievements = System.IO.File.ReadAllText(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Sacculus The Wargame\\Achievements.dat");
+                achievements = System.IO.File.ReadAllText(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/Sacculus The Wargame/Achievements.dat");
             }
             catch
             {
@@ -365,7 +365,7 @@ namespace SacculusStrategy {
 
 
             SaveLoadPositions.Clear();
-            string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Sacculus The Wargame\\Saves\\";
+            string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/Sacculus The Wargame/Saves/";
             if (!Directory.Exists(path))
             {
                 Directory.CreateDirectory(path);
@@ -376,9 +376,9 @@ namespace SacculusStrategy {
                 if (File.Exists(pictureName))
                 {
                     string contents = File.ReadAllText(pictureName);
-                    // Lines are split on "\r\n" to match what StringBuilder.AppendLine writes on
-                    // Windows.
-                    string[] lines = contents.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+                    // Lines are split on "\r\n" or "\n" to match what StringBuilder.AppendLine writes on
+                    // Windows or Linux.
+                    string[] lines = contents.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
                     // A save with fewer than three lines or a missing or unreadable PNG throws
                     // here and the slot is shown as "Corrupted save" instead of aborting the whole
                     // list.
@@ -480,7 +480,7 @@ namespace SacculusStrategy {
 
                 }
             }
-            string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Sacculus The Wargame\\Saves\\";
+            string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/Sacculus The Wargame/Saves/";
             string fileName = path + "Savegame" + SaveLoadStruct.Slot.ToString() + ".sav";
             File.WriteAllText(fileName, contents.ToString());
             // The screenshot is taken on the menu click before the dialogue opens, so it shows the
@@ -518,7 +518,7 @@ namespace SacculusStrategy {
             
             try
             {
-                achievements = System.IO.File.ReadAllText(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Sacculus The Wargame\\Achievements.dat");
+                achievements = System.IO.File.ReadAllText(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/Sacculus The Wargame/Achievements.dat");
             }
             catch
             {
@@ -532,7 +532,7 @@ namespace SacculusStrategy {
                 // what was just read from disk, not from Achievements.
                 Achievements = Achievements + ":" + achievetype + ":";
                 achievements = achievements + ":" + achievetype + ":";
-                System.IO.File.WriteAllText(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Sacculus The Wargame\\Achievements.dat", achievements);
+                System.IO.File.WriteAllText(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/Sacculus The Wargame/Achievements.dat", achievements);
             }
         }
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Color = Microsoft.Xna.Framework.Graphics.Color;
+using Color = Microsoft.Xna.Framework.Color;
 using Environment = System.Environment;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -36,6 +36,11 @@ namespace SacculusStrategy
       FloatTo = zoomto;
       Size = targetsize;
       EndAfter = endafter;
+    }
+
+    public SceneCommand(string command, Texture2D image, Point startat, Point size)
+      : this(command, image, startat, size, 0f)
+    {
     }
 
     public SceneCommand(string command, Texture2D image, Point startat, Point size, float alpha)
@@ -99,7 +104,7 @@ namespace SacculusStrategy
 
         string StringData = SaveLoadPositions[slot].Data;
 
-        string[] arr = StringData.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+        string[] arr = StringData.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
 
         Level lvl = null;
         List<Node> nodeViewsWithWolfOnThem = new List<Node>();
@@ -654,7 +659,7 @@ namespace SacculusStrategy
     private int DealDamage(Unit unit, Unit target, int strength)
     {
       float attackStrength = (float)strength;
-      if (Difficulty == DifficultyLevel.Casual)
+      if (Difficulty == DifficultyLevel.Easy)
       {
         if (unit.Owner == 0)
           attackStrength *= 1.3f;

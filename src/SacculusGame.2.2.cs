@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -24,7 +23,7 @@ namespace SacculusStrategy
             currentEndType = endType;
 
             Texture2D image;
-            if (endType == EndType.Completed)
+            if (endType == EndType.Victory)
             {
                 image = this.imageVictorious;
                 // Achievement key is built from the level ID, so only completed levels record one.

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 
 
 #endregion
@@ -802,7 +801,7 @@ namespace SacculusStrategy
 
 
                 Microsoft.Xna.Framework.Rectangle BTB = new Microsoft.Xna.Framework.Rectangle();
-                if (SayBox != "" && TurnPhase == Turn.None)
+                if (SayBox != "" && TurnPhase == Turn.Player)
                 {
                     // This call lays the text out at x = CONST_ScreenWidth only to measure its
                     // height into BTB. The box then grows upward from y = 585 by that height.
@@ -814,7 +813,7 @@ namespace SacculusStrategy
                 Microsoft.Xna.Framework.Rectangle TST;
                 // The status-bar tip is hidden while a dialogue is open or a turn phase is
                 // running, so the two do not overlap.
-                if (ToolTipBar != "" && dialogueDisplayed == null && TurnPhase == Turn.None)
+                if (ToolTipBar != "" && dialogueDisplayed == null && TurnPhase == Turn.Player)
                 {
                     DrawSuperString(spriteBatch, fontSmall, ToolTipBar, new Microsoft.Xna.Framework.Rectangle(CONST_ScreenWidth, 0, 988, 300), Color.Black, TextAlignment.TopLeft, true, new Vector2(0, 0), out TST);
                     FillRectangle(new Microsoft.Xna.Framework.Rectangle(0, 597 - TST.Height, CONST_ScreenWidth, TST.Height + 6), new Color(Color.White, (byte)200));
@@ -920,7 +919,7 @@ namespace SacculusStrategy
                             if (animation.Start.AddSeconds(3.5).CompareTo(System.DateTime.Now) == -1)
                             {
                                 animation.Position.X = 2;
-                                if (currentEndType == EndType.LevelWon) Play("youwon");
+                                if (currentEndType == EndType.Victory) Play("youwon");
                                 else Play("youlost");
                             }
 

@@ -227,9 +227,9 @@ namespace SacculusStrategy
 
 
         /// <summary>
-        /// Backslashes are used as path separators, so this path is built for Windows.
+        /// Forward slashes are used as path separators, so this path works on Windows and Linux.
         /// </summary>
-        public string AppDataPath = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\Sacculus The Wargame\\"; 
+        public string AppDataPath = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "/Sacculus The Wargame/"; 
 
         public SacculusGame()
         {
@@ -244,7 +244,7 @@ namespace SacculusStrategy
             Logg("Game initialized.");
 
             // Hooking Exiting here makes the log get written however the game is closed.
-            this.Exiting += new EventHandler(SacculusStrategy_Exiting);
+            this.Exiting += SacculusStrategy_Exiting;
         }
 
         void SacculusStrategy_Exiting(object sender, EventArgs e)

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Media;
 #endregion
@@ -194,7 +193,7 @@ namespace SacculusStrategy
               MediaPlayer.Play(songMenu);
             }
 
-            if(Screen == Screen.Options && IsMouseOver(rectCampaignReturnToMenu))
+            if(Screen == Screen.Help && IsMouseOver(rectCampaignReturnToMenu))
             {
               TransitionNextScreen = Screen.Menu;
               TransitionInProgress = true;
@@ -323,7 +322,7 @@ namespace SacculusStrategy
         if(ks.IsKeyDown(Keys.F9)) F9Held = true;
         if(ks.IsKeyDown(Keys.F8) && TurnPhase == Turn.Player && selectedUnit != null)
         {
-          selectedUnit.Type = (UnitType)UnitTypes["God"];
+          selectedUnit.Type = (TemplateUnit)UnitTypes["God"];
           selectedUnit.HP = selectedUnit.Type.MaxLife;
           selectedUnit.Energy = selectedUnit.Type.Energy;
           selectedUnit.Name = "Cheatygod";

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Storage;
 using System.Xml;
 
 namespace SacculusStrategy
@@ -489,7 +488,7 @@ namespace SacculusStrategy
         {
             // The relative path resolves against the process working directory, not necessarily
             // the executable's folder.
-            string filename = ".\\Configuration.xml";
+            string filename = "Configuration.xml";
             try
             {
                 XmlTextReader reader = new XmlTextReader(filename);

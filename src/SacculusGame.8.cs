@@ -5,7 +5,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -23,7 +22,7 @@ namespace SacculusStrategy
 
       // Each entry is a key line followed by its value lines and ends at the first blank line;
       // extra blank lines between entries are skipped.
-      string[] Lines = File.ReadAllLines(@".\level\SacculusTheWargame.map");
+      string[] Lines = File.ReadAllLines("level/SacculusTheWargame.map");
       string Name = "";
       string Value = "";
       for (int i = 0; i < Lines.Length; ++i)

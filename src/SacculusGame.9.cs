@@ -47,10 +47,10 @@ namespace SacculusStrategy
                     // move costs one FindPath call per object. FindPath returns -1 when no path
                     // exists, which is why the BONES test excludes -1 as well as requiring a
                     // distance under 50.
-                    float distance = FindPath(Map, movedUnit.onNode, obj.onNode, movedUnit, 70, out cesta, wholePath: true);
+                    float distance = FindPath(Map, movedUnit.onNode, obj.onNode, movedUnit, 70, out cesta, false);
                     if (obj.ID == "BONES" && movedUnit.Owner == 0 && distance < 50 && distance != -1)
                     {
-                        SimultaneousAnimations.Add(new Animation(AnimType.Static, imageAura, new Rectangle(obj.onNode.X, obj.onNode.Y, 100, 100), 
+                        SimultaneousAnimations.Add(new Animation(AnimType.Explosion, imageAura, new Rectangle(obj.onNode.X, obj.onNode.Y, 100, 100), 
                             DateTime.Now, DateTime.Now.AddSeconds(5), 5));
                         // This colours the aura just added, which is the last element of the list.
                         SimultaneousAnimations[SimultaneousAnimations.Count - 1].Color = Color.Black;
@@ -112,7 +112,7 @@ namespace SacculusStrategy
                             TutorialProgress = 2;
                             SayBox = "Good. Now move on to the second flag. The black area will disappear as you go. (Hint: To refill movement points, click \"End Turn\".)";
                             Map[29][3].Shrouded = false;
-                            FieldOfVision(Map[29][3], 10, false);
+                            FieldOfVision(Map[29][3], 10, false, null);
                             CenterOn(Map[20][3]);
                         }
                         else
@@ -594,7 +594,7 @@ namespace SacculusStrategy
                         // 14, with fresh grass Nodes. Any state held on the old Node objects is
                         // lost.
                         for (int j = 4; j < 16; j=j+2)
-                            Map[12][j] = new Node(12, j, imageAdrienGrass, "GRASS", 10, 10);
+                            Map[12][j] = new Node(12, j, imageVelrevikGrass, "GRASS", 10, 10);
                         DeshroudByAllUnits();
                         TutorialProgress = 1;
                     }

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using System.Xml.Serialization;
 using System.Threading;
-using Microsoft.Xna.Framework.Net;
 namespace SacculusStrategy
 {
     /// <summary>
@@ -93,9 +91,9 @@ namespace SacculusStrategy
         public Unit MovingUnit;
         public Boolean AnimationInProgress;
         /// <summary>
-        /// Starts at AnimType.none, so no animation type is set before the first move or attack.
+        /// Starts at AnimType.None, so no animation type is set before the first move or attack.
         /// </summary>
-        public AnimType AnimationType = AnimType.none;
+        public AnimType AnimationType = AnimType.None;
         private float RestsXMovement;
         private float RestsYMovement;
         public Unit afterMovementAttack;
