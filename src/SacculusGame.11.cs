@@ -32,6 +32,7 @@ namespace SacculusStrategy
 			// Units are cleared before the map is rebuilt, so that no unit from the previous level
 			// stays tied to a node of the old map.
 			Units.Clear();
+			Objects.Clear();
 			Map.Clear();
 			
 			// The map is rebuilt from the level's text source. Every Map[x][y] lookup below
@@ -1166,7 +1167,7 @@ namespace SacculusStrategy
 				SpawnUnit("Wolf", 1, new Point(23, 29-12));
 				SpawnUnit("Wolf", 1, new Point(25, 29-10));
 				
-				SpawnUnit("Druid", 1, new Point(18, 29-7), AIType.Defensive, "Tobin Aldervane");
+				SpawnUnit("Druid", 1, new Point(18, 29-7), AIType.Defensive, "Alden Voss");
 				
 				SpawnUnit("Wolf", 1, new Point(15, 29-4));
 				SpawnUnit("Wolf", 1, new Point(25, 29-3));
@@ -1198,9 +1199,9 @@ namespace SacculusStrategy
 				SpawnUnit("Fire Elemental", 1, new Point(36, 8));
 				SpawnUnit("Fire Elemental", 1, new Point(37, 8));
 				
-				SpawnUnit("Red Battlemage", 1, new Point(6, 43), AIType.Defensive, "Doran Vell");
-				SpawnUnit("Dark Wizard", 1, new Point(39, 38), AIType.Defensive, "Marek Talby");
-				SpawnUnit("Skeleton", 1, new Point(41, 20), AIType.Defensive, "Oswin Carrow");
+				SpawnUnit("Red Battlemage", 1, new Point(6, 43), AIType.Defensive, "Bram Keller");
+				SpawnUnit("Dark Wizard", 1, new Point(39, 38), AIType.Defensive, "Corin Dale");
+				SpawnUnit("Skeleton", 1, new Point(41, 20), AIType.Defensive, "Dorian Pike");
 				
 				SpawnUnit("Skeleton", 1, new Point(31, 29-8));
 				SpawnUnit("Skeleton", 1, new Point(32, 29-8));

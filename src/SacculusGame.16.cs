@@ -164,15 +164,18 @@ namespace SacculusStrategy
                   o.Completed = true;
             if ((Attribute[0] == "Unit"))
             {
-              // A unit entry has the form [key=value,key=value,...]. Values cannot contain commas
-              // or '=', and a repeated key throws while adding to the dictionary.
+              // A unit entry has the form [key=value,key=value,...]. A piece without '=' belongs to
+              // the value before it, so a name may contain commas. Values cannot contain '=', and a
+              // repeated key throws while adding to the dictionary.
               string data = Attribute[1].Substring(1, Attribute[1].Length - 2); // get rid of [ ]
               string[] param = data.Split(','); // now get all unit's atributes
               Dictionary<string, string> UnitAttribs = new Dictionary<string, string>();
+              string lastKey = null;
               foreach (string p in param)
               {
                 string[] onepar = p.Split(new char[] { '=' });
-                UnitAttribs.Add(onepar[0], onepar[1]);
+                if (onepar.Length == 1) { UnitAttribs[lastKey] += "," + p; continue; }
+                UnitAttribs.Add(lastKey = onepar[0], onepar[1]);
               }
               TemplateUnit Type = UnitTypes[UnitAttribs["Type"]];
               Unit u = new Unit(UnitAttribs["Name"], Type, Map[int.Parse(UnitAttribs["X"])][int.Parse(UnitAttribs["Y"])], int.Parse(UnitAttribs["Owner"]));

@@ -280,6 +280,8 @@ namespace SacculusStrategy
             // Configuration is loaded before the audio engine is built because the music volume is
             // applied from it.
             LoadConfiguration();
+            graphics.IsFullScreen = CONFIGURATION_StartInFullScreen;
+            graphics.ApplyChanges();
 
             audioEngine = new AudioEngine("Content\\Sound\\SacculusStrategy.xgs");
             waveBank = new WaveBank(audioEngine, "Content\\Sound\\Wave Bank.xwb");

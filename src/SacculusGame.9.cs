@@ -737,14 +737,14 @@ namespace SacculusStrategy
                 }
                 if (presentLevel.ID == "HEAVENREALM")
                 {
-                    if (movedUnit.Name == "Orwin Tallis")
-                        ObjectiveCompleted("ORWIN");
-                    if (movedUnit.Name == "Marek Soltan")
-                        ObjectiveCompleted("MAREK");
-                    if (movedUnit.Name == "Daven Crofts")
-                        ObjectiveCompleted("DAVEN");
-                    if (movedUnit.Name == "Lucan Ferro")
-                        ObjectiveCompleted("LUCAN");
+                    if (movedUnit.Name == "Alden Voss")
+                        ObjectiveCompleted("ALDEN");
+                    if (movedUnit.Name == "Bram Keller")
+                        ObjectiveCompleted("BRAM");
+                    if (movedUnit.Name == "Corin Dale")
+                        ObjectiveCompleted("CORIN");
+                    if (movedUnit.Name == "Dorian Pike")
+                        ObjectiveCompleted("DORIAN");
                 }
                 // This early return keeps a kill from reaching the later branches.
                 return;
