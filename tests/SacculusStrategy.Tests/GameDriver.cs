@@ -6,6 +6,7 @@ using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SacculusStrategy;
+using Xunit;
 
 namespace SacculusStrategy.Tests
 {
@@ -32,20 +33,11 @@ namespace SacculusStrategy.Tests
             platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", All).GetValue(Game);
             pump = platform.GetType().GetMethod("SdlRunLoop", All);
             Frames(2);
-            Xdo("windowfocus", "--sync", Game.Window.Handle == IntPtr.Zero ? "" : WindowId());
             if (toMenu)
             {
                 Set("Screen", Screen.Menu);
                 Frames(2);
             }
-        }
-
-        string WindowId()
-        {
-            var search = Process.Start(new ProcessStartInfo("xdotool", "search --name Sacculus") { RedirectStandardOutput = true });
-            string id = search.StandardOutput.ReadToEnd().Trim().Split('\n')[0];
-            search.WaitForExit();
-            return id;
         }
 
         public static void Xdo(params string[] args)
@@ -78,7 +70,7 @@ namespace SacculusStrategy.Tests
         public void MoveTo(int x, int y)
         {
             Rectangle bounds = Game.Window.ClientBounds;
-            Xdo("mousemove", "--sync", (bounds.X + x).ToString(), (bounds.Y + y).ToString());
+            Xdo("mousemove", (bounds.X + x).ToString(), (bounds.Y + y).ToString());
             Frames();
         }
 
@@ -93,26 +85,29 @@ namespace SacculusStrategy.Tests
 
         public void Click(Rectangle r) { Click(r.Center.X, r.Center.Y); }
 
-        public void Key(string keys)
-        {
-            Xdo("keydown", keys);
-            Frames(2);
-            Xdo("keyup", keys);
-            Frames(2);
-        }
+        /// <summary>
+        /// Keys go into the key list that MonoGame's SDL platform fills from key events and
+        /// Keyboard.GetState reads.
+        /// </summary>
+        static System.Collections.Generic.List<Keys> keys { get { return (System.Collections.Generic.List<Keys>)
+            typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); } }
 
-        public T Get<T>(string name) { return (T)Get(Game, name); }
-        public void Set(string name, object value) { Set(Game, name, value); }
-        public object Call(string name, params object[] args) { return Call(Game, name, args); }
+        public void KeyDown(params Keys[] down) { keys.AddRange(down); Frames(2); }
+        public void KeyUp(params Keys[] up) { foreach (Keys k in up) keys.Remove(k); Frames(2); }
+        public void Key(params Keys[] press) { KeyDown(press); KeyUp(press); }
 
-        public static object Get(object target, string name)
+        public T Get<T>(string name) { return (T)Read(Game, name); }
+        public void Set(string name, object value) { Write(Game, name, value); }
+        public object Call(string name, params object[] args) { return Invoke(Game, name, args); }
+
+        public static object Read(object target, string name)
         {
             Type type = target.GetType();
             FieldInfo field = type.GetField(name, All);
             return field != null ? field.GetValue(target) : type.GetProperty(name, All).GetValue(target);
         }
 
-        public static void Set(object target, string name, object value)
+        public static void Write(object target, string name, object value)
         {
             Type type = target.GetType();
             FieldInfo field = type.GetField(name, All);
@@ -120,7 +115,7 @@ namespace SacculusStrategy.Tests
             else type.GetProperty(name, All).SetValue(target, value);
         }
 
-        public static object Call(object target, string name, params object[] args)
+        public static object Invoke(object target, string name, params object[] args)
         {
             foreach (MethodInfo method in target.GetType().GetMethods(All))
                 if (method.Name == name && method.GetParameters().Length == args.Length)
@@ -128,6 +123,93 @@ namespace SacculusStrategy.Tests
                     catch (TargetInvocationException e) { throw e.InnerException; }
                     catch (ArgumentException) { }
             throw new MissingMethodException(name);
+        }
+
+        public Level Level(string id)
+        {
+            foreach (Level level in Get<System.Collections.Generic.List<Level>>("Campaign"))
+                if (level.ID == id) return level;
+            throw new ArgumentException(id);
+        }
+
+        /// <summary>Starts a level as a campaign click does and clicks through its briefing.</summary>
+        public void Enter(string id)
+        {
+            if (Get<Screen>("Screen") == Screen.Level) Set("Screen", Screen.Campaign);
+            Call("StartLevel", Level(id));
+            Until(() => Get<Screen>("Screen") == Screen.LoadingLevel && !Get<bool>("TransitionInProgress"));
+            Click(60, 300);
+            Until(() => Get<Screen>("Screen") == Screen.Level);
+        }
+
+        /// <summary>Loads a level as LoadGame does (BeginScreen) and closes its objectives window.</summary>
+        public void Begin(string id, DifficultyLevel difficulty = DifficultyLevel.Standard)
+        {
+            Set("Difficulty", difficulty);
+            Set("presentLevel", Level(id));
+            Call("BeginScreen", Screen.Level);
+            Set("Screen", Screen.Level);
+            Set("ObjectiveWindowDisplayed", false);
+            Frames(2);
+        }
+
+        public System.Collections.Generic.List<Unit> Units { get { return Get<System.Collections.Generic.List<Unit>>("Units"); } }
+        public Node Node(int x, int y) { return Get<System.Collections.Generic.List<System.Collections.Generic.List<Node>>>("Map")[x][y]; }
+        public Unit At(int x, int y) { return (Unit)Call("OccupiedBy", Node(x, y)); }
+        public Unit Named(string name) { return Units.Find(u => u.Name == name); }
+        public EndType Ended { get { return Get<EndType>("currentEndType"); } }
+
+        /// <summary>Places a unit on a tile with the game's DeplaceUnit, which fires MOVECOMPLETE.</summary>
+        public void Walk(Unit unit, int x, int y) { Call("DeplaceUnit", unit, Node(x, y)); }
+
+        /// <summary>Kills units as a lethal hit does: HP to 0, then UNITKILLED.</summary>
+        public void Kill(Predicate<Unit> which, Unit killer = null)
+        {
+            foreach (Unit u in Units.FindAll(which))
+            {
+                u.HP = 0;
+                Call("TriggerEvents", "UNITKILLED", u, killer);
+            }
+        }
+
+        /// <summary>Clicks through the open dialogue to its end.</summary>
+        public void Talk()
+        {
+            while (Get<object>("dialogueDisplayed") != null) Call("DialogueProceed");
+        }
+
+        public bool Objective(string code) { return (bool)Call("ObjectiveIsCompleted", code); }
+
+        /// <summary>Screen point of a map tile at the current scroll.</summary>
+        public Point Tile(int x, int y)
+        {
+            return new Point((int)((x - Get<float>("StartingAtFieldX")) * 40) + 20, (int)((y - Get<float>("StartingAtFieldY")) * 40) + 44);
+        }
+
+        /// <summary>Runs frames without drawing, holding Ctrl (the game's fast movement), until the condition holds.</summary>
+        public void Fast(Func<bool> condition, double seconds = 60)
+        {
+            keys.Add(Keys.LeftControl);
+            try
+            {
+                var watch = Stopwatch.StartNew();
+                while (!condition())
+                {
+                    if (watch.Elapsed.TotalSeconds > seconds) throw new TimeoutException("condition not reached");
+                    pump.Invoke(platform, null);
+                    Game.SuppressDraw();
+                    Game.RunOneFrame();
+                }
+            }
+            finally { keys.Remove(Keys.LeftControl); }
+        }
+
+        /// <summary>Ends the turn with T and waits for the enemy turn to hand it back.</summary>
+        public void EndTurn()
+        {
+            Key(Keys.T);
+            Assert.Equal(Turn.Enemy, Get<Turn>("TurnPhase"));
+            Fast(() => Get<Turn>("TurnPhase") == Turn.Player && !Get<bool>("AnimationInProgress"));
         }
 
         public void Dispose()
