@@ -9,7 +9,7 @@ namespace SacculusStrategy.Tests
         static void AssertWon(GameDriver d, string id)
         {
             Assert.Equal(EndType.Victory, d.Ended);
-            Assert.Contains(":LEVEL-" + id + ":", d.Get<string>("Achievements"));
+            Assert.Contains(":LEVEL-" + id + ":", System.IO.File.ReadAllText(d.SavedFile("Achievements.dat")));
         }
 
         [Fact]

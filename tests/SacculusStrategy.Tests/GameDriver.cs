@@ -23,12 +23,24 @@ namespace SacculusStrategy.Tests
         readonly object platform;
         readonly MethodInfo pump;
 
-        public GameDriver(bool toMenu = true)
+        /// <param name="appData">the folder for saves and achievements; a new one when null</param>
+        /// <param name="configuration">Configuration.xml to start with; the shipped one when null</param>
+        public GameDriver(bool toMenu = true, string appData = null, string configuration = null)
         {
-            AppData = Path.Combine(Path.GetTempPath(), "sacculus-" + Guid.NewGuid().ToString("N"));
+            AppData = appData ?? Path.Combine(Path.GetTempPath(), "sacculus-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(AppData);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", AppData);
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            if (configuration != null)
+            {
+                // The game reads its data files from the working directory.
+                string work = Path.Combine(AppData, "work");
+                Directory.CreateDirectory(Path.Combine(work, "level"));
+                File.Copy("level/SacculusTheWargame.map", Path.Combine(work, "level/SacculusTheWargame.map"), true);
+                File.Copy("Encyclopedia.txt", Path.Combine(work, "Encyclopedia.txt"), true);
+                File.WriteAllText(Path.Combine(work, "Configuration.xml"), configuration);
+                Directory.SetCurrentDirectory(work);
+            }
             Game = new SacculusGame();
             platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", All).GetValue(Game);
             pump = platform.GetType().GetMethod("SdlRunLoop", All);
@@ -67,20 +79,23 @@ namespace SacculusStrategy.Tests
             }
         }
 
+        /// <summary>Moves the pointer and runs frames until the game's mouse state has it.</summary>
         public void MoveTo(int x, int y)
         {
-            Rectangle bounds = Game.Window.ClientBounds;
-            Xdo("mousemove", (bounds.X + x).ToString(), (bounds.Y + y).ToString());
+            Mouse.SetPosition(x, y);
+            Until(() => Mouse.GetState().X == x && Mouse.GetState().Y == y, 5);
             Frames();
         }
 
         public void Click(int x, int y, int button = 1)
         {
             MoveTo(x, y);
+            Func<MouseState, ButtonState> state = m => button == 1 ? m.LeftButton : m.RightButton;
             Xdo("mousedown", button.ToString());
-            Frames(2);
+            Until(() => state(Mouse.GetState()) == ButtonState.Pressed, 5);
             Xdo("mouseup", button.ToString());
-            Frames(2);
+            Until(() => state(Mouse.GetState()) == ButtonState.Released, 5);
+            Frames();
         }
 
         public void Click(Rectangle r) { Click(r.Center.X, r.Center.Y); }
@@ -212,10 +227,12 @@ namespace SacculusStrategy.Tests
             Fast(() => Get<Turn>("TurnPhase") == Turn.Player && !Get<bool>("AnimationInProgress"));
         }
 
+        public string SavedFile(string name) { return Path.Combine(AppData, "Sacculus The Wargame", name); }
+
         public void Dispose()
         {
             Game.Dispose();
-            try { Directory.Delete(AppData, true); } catch (IOException) { }
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
         }
     }
 }
