@@ -107,7 +107,7 @@ namespace SacculusStrategy.Tests
         static System.Collections.Generic.List<Keys> keys { get { return (System.Collections.Generic.List<Keys>)
             typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); } }
 
-        public void KeyDown(params Keys[] down) { keys.AddRange(down); Frames(2); }
+        public void KeyDown(params Keys[] down) { keys.AddRange(down); Frames(); }
         public void KeyUp(params Keys[] up) { foreach (Keys k in up) keys.Remove(k); Frames(2); }
         public void Key(params Keys[] press) { KeyDown(press); KeyUp(press); }
 
