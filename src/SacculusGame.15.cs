@@ -376,8 +376,8 @@ namespace SacculusStrategy {
                 if (File.Exists(pictureName))
                 {
                     string contents = File.ReadAllText(pictureName);
-                    // Lines are split on "\r\n" or "\n" to match what StringBuilder.AppendLine writes on
-                    // Windows or Linux.
+                    // Lines are split on "\r\n" or "\n" to match what StringBuilder.AppendLine
+                    // writes on Windows or Linux.
                     string[] lines = contents.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
                     // A save with fewer than three lines or a missing or unreadable PNG throws
                     // here and the slot is shown as "Corrupted save" instead of aborting the whole

@@ -811,7 +811,7 @@ namespace SacculusStrategy
                 }
 
                 Microsoft.Xna.Framework.Rectangle TST;
-                // The status-bar tip is hidden while a dialogue is open or a turn phase is
+                // The status-bar tip is hidden while a dialogue is open or the enemy turn is
                 // running, so the two do not overlap.
                 if (ToolTipBar != "" && dialogueDisplayed == null && TurnPhase == Turn.Player)
                 {
