@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -12,8 +11,9 @@ namespace SacculusStrategy.Tests
 {
     /// <summary>
     /// Runs SacculusGame as Program.Main does, frame by frame, in a real window under Xvfb.
-    /// Input goes through X (xdotool), so the game reads it with Mouse.GetState and
-    /// Keyboard.GetState as it does for a player. Saves and achievements go to a fresh folder.
+    /// Mouse buttons go through X (xdotool) and keys into MonoGame's key list, so the game reads
+    /// them with Mouse.GetState and Keyboard.GetState as it does for a player. Saves and
+    /// achievements go to a fresh folder.
     /// </summary>
     public sealed class GameDriver : IDisposable
     {
@@ -55,27 +55,28 @@ namespace SacculusStrategy.Tests
         public static void Xdo(params string[] args)
         {
             var info = new ProcessStartInfo("xdotool");
-            foreach (string a in args) if (a != "") info.ArgumentList.Add(a);
+            foreach (string a in args) info.ArgumentList.Add(a);
             Process.Start(info).WaitForExit();
         }
 
-        public void Frames(int count = 1)
+        public void Frames(int count = 1, bool draw = true)
         {
             for (int i = 0; i < count; i++)
             {
                 pump.Invoke(platform, null);
+                if (!draw) Game.SuppressDraw();
                 Game.RunOneFrame();
             }
         }
 
         /// <summary>Runs frames until the condition holds; fails after the given seconds.</summary>
-        public void Until(Func<bool> condition, double seconds = 20)
+        public void Until(Func<bool> condition, double seconds = 20, bool draw = true)
         {
             var watch = Stopwatch.StartNew();
             while (!condition())
             {
                 if (watch.Elapsed.TotalSeconds > seconds) throw new TimeoutException("condition not reached");
-                Frames();
+                Frames(1, draw);
             }
         }
 
@@ -205,17 +206,7 @@ namespace SacculusStrategy.Tests
         public void Fast(Func<bool> condition, double seconds = 60)
         {
             keys.Add(Keys.LeftControl);
-            try
-            {
-                var watch = Stopwatch.StartNew();
-                while (!condition())
-                {
-                    if (watch.Elapsed.TotalSeconds > seconds) throw new TimeoutException("condition not reached");
-                    pump.Invoke(platform, null);
-                    Game.SuppressDraw();
-                    Game.RunOneFrame();
-                }
-            }
+            try { Until(condition, seconds, false); }
             finally { keys.Remove(Keys.LeftControl); }
         }
 
