@@ -354,7 +354,7 @@ namespace SacculusStrategy {
             {
                 // A missing or unreadable achievements file counts as no achievements, not as an
                 // error.
-                achievements = System.IO.File.ReadAllText(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/Sacculus The Wargame/Achievements.dat");
+                achievements = System.IO.File.ReadAllText(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create) + "/Sacculus The Wargame/Achievements.dat");
             }
             catch
             {
@@ -365,7 +365,7 @@ namespace SacculusStrategy {
 
 
             SaveLoadPositions.Clear();
-            string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/Sacculus The Wargame/Saves/";
+            string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create) + "/Sacculus The Wargame/Saves/";
             if (!Directory.Exists(path))
             {
                 Directory.CreateDirectory(path);
@@ -480,7 +480,7 @@ namespace SacculusStrategy {
 
                 }
             }
-            string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/Sacculus The Wargame/Saves/";
+            string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create) + "/Sacculus The Wargame/Saves/";
             string fileName = path + "Savegame" + SaveLoadStruct.Slot.ToString() + ".sav";
             File.WriteAllText(fileName, contents.ToString());
             // The screenshot is taken on the menu click before the dialogue opens, so it shows the
@@ -518,7 +518,7 @@ namespace SacculusStrategy {
             
             try
             {
-                achievements = System.IO.File.ReadAllText(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/Sacculus The Wargame/Achievements.dat");
+                achievements = System.IO.File.ReadAllText(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create) + "/Sacculus The Wargame/Achievements.dat");
             }
             catch
             {
@@ -532,7 +532,7 @@ namespace SacculusStrategy {
                 // what was just read from disk, not from Achievements.
                 Achievements = Achievements + ":" + achievetype + ":";
                 achievements = achievements + ":" + achievetype + ":";
-                System.IO.File.WriteAllText(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/Sacculus The Wargame/Achievements.dat", achievements);
+                System.IO.File.WriteAllText(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create) + "/Sacculus The Wargame/Achievements.dat", achievements);
             }
         }
 

@@ -229,7 +229,7 @@ namespace SacculusStrategy
         /// <summary>
         /// Forward slashes are used as path separators, so this path works on Windows and Linux.
         /// </summary>
-        public string AppDataPath = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "/Sacculus The Wargame/"; 
+        public string AppDataPath = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData, System.Environment.SpecialFolderOption.Create) + "/Sacculus The Wargame/"; 
 
         public SacculusGame()
         {

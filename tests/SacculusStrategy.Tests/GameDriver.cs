@@ -13,7 +13,7 @@ namespace SacculusStrategy.Tests
     /// Runs SacculusGame as Program.Main does, frame by frame, in a real window under Xvfb.
     /// Mouse buttons go through X (xdotool) and keys into MonoGame's key list, so the game reads
     /// them with Mouse.GetState and Keyboard.GetState as it does for a player. Saves and
-    /// achievements go to a fresh folder.
+    /// achievements go to a fresh config folder that, as for a new user, does not exist yet.
     /// </summary>
     public sealed class GameDriver : IDisposable
     {
@@ -28,7 +28,6 @@ namespace SacculusStrategy.Tests
         public GameDriver(bool toMenu = true, string appData = null, string configuration = null)
         {
             AppData = appData ?? Path.Combine(Path.GetTempPath(), "sacculus-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(AppData);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", AppData);
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             if (configuration != null)

@@ -30,6 +30,7 @@ namespace SacculusStrategy.Tests
                 var slots = d.Get<List<SaveLoadPosition>>("SaveLoadPositions");
                 Assert.Equal("1. Terrifying dawn", slots[0].LevelName);
                 Assert.NotNull(slots[0].Image);
+                // The driver's config folder did not exist when the game started; the save lands in it.
                 Assert.True(File.Exists(d.SavedFile("Saves/Savegame0.sav.png")));
                 d.Key(Keys.F4);
                 Assert.True(d.Get<bool>("SaveLoadDialogueIsSave"));
