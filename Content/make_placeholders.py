@@ -12,7 +12,7 @@ SRC = os.path.join(ROOT, "..", "src")
 CUES = ["BLAZEBUR", "BUBBLE", "COMPUT27", "CROSSBOW", "DrumBeat", "FOOTSTEP", "FastDrumBeat", "HARP",
         "PLOP2", "SMALLFLA", "Victory", "bonus 01", "bonus 04", "menu option change", "youlost",
         "youwon", "SWORD2"] + ["SWORDHI%d" % i for i in range(2, 10)]
-# name: (font file, size, bold)
+# name: (font file, size)
 FONTS = {"Text": ("DejaVuSans", 12), "Smalltext": ("DejaVuSans", 10), "SmalltextBold": ("DejaVuSans-Bold", 10),
          "StoryText": ("DejaVuSans", 14), "BigText": ("DejaVuSans-Bold", 24), "SemiBigText": ("DejaVuSans", 18),
          "TimesNewRoman": ("DejaVuSerif", 14)}

@@ -111,30 +111,24 @@ namespace SacculusStrategy.Tests
         public void KeyUp(params Keys[] up) { foreach (Keys k in up) keys.Remove(k); Frames(2); }
         public void Key(params Keys[] press) { KeyDown(press); KeyUp(press); }
 
-        public T Get<T>(string name) { return (T)Read(Game, name); }
-        public void Set(string name, object value) { Write(Game, name, value); }
-        public object Call(string name, params object[] args) { return Invoke(Game, name, args); }
-
-        public static object Read(object target, string name)
+        public T Get<T>(string name)
         {
-            Type type = target.GetType();
-            FieldInfo field = type.GetField(name, All);
-            return field != null ? field.GetValue(target) : type.GetProperty(name, All).GetValue(target);
+            FieldInfo field = typeof(SacculusGame).GetField(name, All);
+            return (T)(field != null ? field.GetValue(Game) : typeof(SacculusGame).GetProperty(name, All).GetValue(Game));
         }
 
-        public static void Write(object target, string name, object value)
+        public void Set(string name, object value)
         {
-            Type type = target.GetType();
-            FieldInfo field = type.GetField(name, All);
-            if (field != null) field.SetValue(target, value);
-            else type.GetProperty(name, All).SetValue(target, value);
+            FieldInfo field = typeof(SacculusGame).GetField(name, All);
+            if (field != null) field.SetValue(Game, value);
+            else typeof(SacculusGame).GetProperty(name, All).SetValue(Game, value);
         }
 
-        public static object Invoke(object target, string name, params object[] args)
+        public object Call(string name, params object[] args)
         {
-            foreach (MethodInfo method in target.GetType().GetMethods(All))
+            foreach (MethodInfo method in typeof(SacculusGame).GetMethods(All))
                 if (method.Name == name && method.GetParameters().Length == args.Length)
-                    try { return method.Invoke(target, args); }
+                    try { return method.Invoke(Game, args); }
                     catch (TargetInvocationException e) { throw e.InnerException; }
                     catch (ArgumentException) { }
             throw new MissingMethodException(name);

@@ -16,7 +16,7 @@ namespace SacculusStrategy.Tests
                     if (level.ID.StartsWith("INTERLUDE") || level.ID == "EPILOGUE") continue;
                     d.Enter(level.ID);
                     Assert.Same(level, d.Get<Level>("presentLevel"));
-                    Assert.NotEmpty(d.Get<List<Unit>>("Units"));
+                    Assert.NotEmpty(d.Units);
                     Assert.Equal(d.Get<int>("MAPWIDTH"), d.Get<List<List<Node>>>("Map").Count);
                 }
             }
