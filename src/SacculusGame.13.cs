@@ -280,11 +280,11 @@ namespace SacculusStrategy
                     OccupiedBy(node).AI.Aitype = AIType.SingleMinded;
                 }
             }
-            // This scans a square of side 2*distance+1 around the node. The indices are not
-            // clamped, so the node must lie at least distance fields from every map edge.
-            for (int x = node.X - distance; x <= node.X + distance; x++)
+            // This scans a square of side 2*distance+1 around the node, clamped to the map, so a
+            // node near a map edge scans only the part that lies on the map.
+            for (int x = Math.Max(0, node.X - distance); x <= Math.Min(MAPWIDTH - 1, node.X + distance); x++)
             {
-                for (int y = node.Y - distance; y <= node.Y + distance; y++)
+                for (int y = Math.Max(0, node.Y - distance); y <= Math.Min(MAPHEIGHT - 1, node.Y + distance); y++)
                 {
                     if (Map[x][y].Occupied)
                     {

@@ -364,6 +364,9 @@ namespace SacculusStrategy {
             
 
 
+            // The old slot screenshots are released; imageMainMenu, shared with corrupted slots, stays.
+            foreach (SaveLoadPosition position in SaveLoadPositions)
+                if (position.Image != null && position.Image != imageMainMenu) position.Image.Dispose();
             SaveLoadPositions.Clear();
             string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create) + "/Sacculus The Wargame/Saves/";
             if (!Directory.Exists(path))

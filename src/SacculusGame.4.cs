@@ -267,6 +267,8 @@ namespace SacculusStrategy
                 // → -80, 160 → -60, 350 → -155, 60 → -10.
                 foreach (Unit UA in Units)
                 {
+                    // Enemy units on shrouded tiles get no aura, as the unit pass hides them.
+                    if (UA.Owner == 1 && UA.onNode.Shrouded) continue;
                     if (UA.Type.Name == "Dark Ghost")
                         spriteBatch.Draw(imageAura, new Microsoft.Xna.Framework.Rectangle((int)(UA.onX - StartingAtFieldX * 40f - 80f), (int)(UA.onY - StartingAtFieldY * 40f + 24f - 80f), 200, 200), Color.Black);
                     if (UA.Type.Name == "Master Healer")

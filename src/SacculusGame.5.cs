@@ -74,11 +74,10 @@ namespace SacculusStrategy
         /// <returns></returns>
         public Node GetNode(int x, int y)
         {
-            // Indices 0 are rejected along with out-of-range ones, so row 0 and column 0 of the
-            // map are never returned here. Bounds come from MAPWIDTH and MAPHEIGHT rather than the
-            // real list sizes, so the map must hold at least 30 columns of 20 nodes. Callers must
-            // handle a null result.
-            if (x > 0 && y > 0 && x < MAPWIDTH && y < MAPHEIGHT)
+            // Out-of-range indices give null. Bounds come from MAPWIDTH and MAPHEIGHT rather than
+            // the real list sizes, so the map must hold at least 30 columns of 20 nodes. Callers
+            // must handle a null result.
+            if (x >= 0 && y >= 0 && x < MAPWIDTH && y < MAPHEIGHT)
                 return Map[x][y];
             else
                 return null;

@@ -33,7 +33,13 @@ namespace SacculusStrategy
 
       ks = Keyboard.GetState();
       ms = Mouse.GetState();
-      if(ks.IsKeyDown(Keys.LeftAlt) && ks.IsKeyDown(Keys.Enter)) graphics.ToggleFullScreen();
+      // Alt+Enter acts on the release of Enter, so holding it toggles full screen only once.
+      if(ks.IsKeyUp(Keys.Enter) && altEnterHeld)
+      {
+        graphics.ToggleFullScreen();
+        altEnterHeld = false;
+      }
+      if(ks.IsKeyDown(Keys.LeftAlt) && ks.IsKeyDown(Keys.Enter)) altEnterHeld = true;
 
       // Escape acts on release, so holding the key toggles the in-game menu only once.
       if(ks.IsKeyUp(Keys.Escape) && escapeHeld)

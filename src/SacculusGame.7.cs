@@ -491,7 +491,7 @@ namespace SacculusStrategy
             string filename = "Configuration.xml";
             try
             {
-                XmlTextReader reader = new XmlTextReader(filename);
+                using XmlTextReader reader = new XmlTextReader(filename);
                 // With no resolver, external entities and DTDs referenced by the file are not
                 // fetched.
                 reader.XmlResolver = null;

@@ -705,13 +705,14 @@ namespace SacculusStrategy
                 }
 
                 // This and the first test inside the next block both end the level on Salldronin's
-                // death. As a result, LevelEnded(Defeat) is called twice for the same death.
+                // death. The second runs only while the level has not ended, so LevelEnded(Defeat)
+                // is called once for the death.
                 if (presentLevel.ID == "COESTUS" && movedUnit.Name == "Salldronin")
                     LevelEnded(EndType.Defeat);
 
                 if (presentLevel.ID == "COESTUS")
                 {
-                    if (movedUnit.Name == "Salldronin")
+                    if (movedUnit.Name == "Salldronin" && currentEndType == EndType.None)
                         LevelEnded(EndType.Defeat);
 
                     if (movedUnit.Name == "Simulated Enemy")

@@ -64,6 +64,7 @@ namespace SacculusStrategy
         Boolean OHeld = false;
         Boolean THeld = false;
         Boolean escapeHeld = false;
+        Boolean altEnterHeld = false;
         Boolean BALLS_spaceHeld = false;
         Boolean BALLS_enterHeld = false;
         Boolean BALLS_plusHeld = false;

@@ -1,10 +1,12 @@
+using System;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace SacculusStrategy.Tests
 {
-    /// <summary>Playing a level with the mouse and keys: select, move, attack, powers, turns, objectives.</summary>
+    /// <summary>Playing a level with the mouse and keys: select, move, attack, fog, powers, turns, objectives.</summary>
     [Collection("Game")]
     public class PlayTests
     {
@@ -79,6 +81,36 @@ namespace SacculusStrategy.Tests
         }
 
         [Fact]
+        public void AParalysedEnemyUnderShroudShowsNoAuraOnTheVisibleTileBesideIt()
+        {
+            using (var d = new GameDriver())
+            {
+                d.Begin("TUTORIAL");
+                View(d, 0, 0);
+                Point tile = Point.Zero;
+                for (int x = 2; x < 20 && tile == Point.Zero; x++)
+                    for (int y = 2; y < 14 && tile == Point.Zero; y++)
+                        if (d.Node(x, y).Shrouded && !d.Node(x - 1, y).Shrouded && !d.Node(x, y).Occupied) tile = new Point(x, y);
+                d.Call("SpawnUnit", "Warrior", 1, tile);
+                // The placeholder aura is blank; a white one shows where it is drawn.
+                var white = new Texture2D(d.Game.GraphicsDevice, 1, 1);
+                white.SetData(new[] { Color.White });
+                d.Set("imageAura", white);
+                // The level's fade-in from black ends first.
+                d.Until(() => d.Get<System.Collections.Generic.List<Animation>>("SimultaneousAnimations").Count == 0);
+                Func<bool, Color> pixel = paralysed =>
+                {
+                    d.At(tile.X, tile.Y).Paralyzed = paralysed;
+                    d.Call("Draw", new GameTime());
+                    var read = new Color[1];
+                    d.Game.GraphicsDevice.GetBackBufferData(new Rectangle(tile.X * 40 - 5, tile.Y * 40 + 44, 1, 1), read, 0, 1);
+                    return read[0];
+                };
+                Assert.Equal(pixel(false), pixel(true));
+            }
+        }
+
+        [Fact]
         public void EndTurnRunsTheEnemyTurnAndGivesTheTurnBackWithEnergyRefilled()
         {
             using (var d = new GameDriver())
@@ -147,6 +179,12 @@ namespace SacculusStrategy.Tests
                 Assert.True(d.Node(30, 18).Shrouded);
                 d.Key(Keys.LeftControl, Keys.LeftShift, Keys.S);
                 Assert.All(d.Get<System.Collections.Generic.List<System.Collections.Generic.List<Node>>>("Map"), column => Assert.All(column, n => Assert.False(n.Shrouded)));
+                // Held for two frames, Alt+Enter toggles full screen once.
+                var graphics = d.Get<GraphicsDeviceManager>("graphics");
+                d.KeyDown(Keys.LeftAlt, Keys.Enter);
+                d.Frames();
+                d.KeyUp(Keys.LeftAlt, Keys.Enter);
+                Assert.True(graphics.IsFullScreen);
             }
         }
     }

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace SacculusStrategy.Tests
 {
-    /// <summary>The rules the jobs rest on: paths, damage, parasites, paralysis, leadership.</summary>
+    /// <summary>The rules the jobs rest on: paths, damage, parasites, paralysis, leadership, map edges.</summary>
     [Collection("Game")]
     public class RulesTests
     {
@@ -138,6 +138,24 @@ namespace SacculusStrategy.Tests
                 Assert.Equal(1, d.At(9, 9).LeadershipValue);
                 Assert.Equal(0, d.At(12, 10).LeadershipValue);
                 Assert.Equal(0, d.At(11, 11).LeadershipValue);
+            }
+        }
+
+        [Fact]
+        public void NodesOnTheMapEdgeAreFoundAndAnAlarmThereReachesTheEnemiesBesideIt()
+        {
+            using (var d = new GameDriver())
+            {
+                d.Begin("TUTORIAL");
+                int w = d.Get<int>("MAPWIDTH"), h = d.Get<int>("MAPHEIGHT");
+                Assert.Same(d.Node(0, 5), d.Call("GetNode", 0, 5));
+                Assert.Same(d.Node(5, 0), d.Call("GetNode", 5, 0));
+                d.Call("SpawnUnit", "Warrior", 1, new Point(1, 1));
+                d.Call("SpawnUnit", "Warrior", 1, new Point(w - 2, h - 2));
+                d.Call("SetAllNearEnemyUnitsTo", d.Node(0, 0), 1, AIType.Provoked);
+                d.Call("SetAllNearEnemyUnitsTo", d.Node(w - 1, h - 1), 1, AIType.Provoked);
+                Assert.Equal(AIType.Provoked, d.At(1, 1).AI.Aitype);
+                Assert.Equal(AIType.Provoked, d.At(w - 2, h - 2).AI.Aitype);
             }
         }
     }
