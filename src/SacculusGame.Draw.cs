@@ -25,11 +25,11 @@ namespace SacculusStrategy
             if (this.Screen == Screen.Level)
             {
                 // Converts the mouse position to map tile indices. Tiles are 40 pixels square and
-                // the map is drawn TurnsToSurviveInNoVanyalo pixels lower, so that offset is
+                // the map is drawn 24 pixels lower, below the upper bar, so that offset is
                 // removed from Y first. For example, with ms.X = 130 and StartingAtFieldX = 2.5,
                 // the column is (int)(3.25 + 2.5) = 5.
                 int fieldX = (int)((ms.X / 40f) + StartingAtFieldX);
-                int fieldY = (int)((ms.Y - TurnsToSurviveInNoVanyalo) / 40f + StartingAtFieldY);
+                int fieldY = (int)((ms.Y - 24) / 40f + StartingAtFieldY);
 
                 // These per-frame values are cleared here because the drawing code below sets them
                 // again. If they were not cleared, a hover or tooltip from the last frame would
@@ -46,7 +46,7 @@ namespace SacculusStrategy
 
                 if (CONFIGURATION_ShowMapBorder)
                     DrawRectangle(new Microsoft.Xna.Framework.Rectangle((int)(-(StartingAtFieldX * 40f)) - 10,
-                        (int)(-(StartingAtFieldY * 40f)) + TurnsToSurviveInNoVanyalo - 10, MAPWIDTH * 40 + TurnsToSurviveInSandStorm, MAPHEIGHT * 40 + TurnsToSurviveInSandStorm), Color.White, 10);
+                        (int)(-(StartingAtFieldY * 40f)) + 24 - 10, MAPWIDTH * 40 + 20, MAPHEIGHT * 40 + 20), Color.White, 10);
 
                 // The drawn tile range is clamped to [1, MAPWIDTH-1) and [1, MAPHEIGHT-1). The
                 // transition checks below read neighbours at index ±1 without bounds tests, so the
@@ -75,7 +75,7 @@ namespace SacculusStrategy
                     {
                         // Screen position of a tile is (index - scroll) * 40. For example, tile 7
                         // with StartingAtFieldX = 5.5 lands at x = 60.
-                        NR = new Microsoft.Xna.Framework.Rectangle((int)((UT - StartingAtFieldX) * 40f), (int)((UT2 - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo, 40, 40);
+                        NR = new Microsoft.Xna.Framework.Rectangle((int)((UT - StartingAtFieldX) * 40f), (int)((UT2 - StartingAtFieldY) * 40f) + 24, 40, 40);
                         spriteBatch.Draw(Map[UT][UT2].Image, NR, Color.White);
 
                         // Sandstorm tiles are drawn a second time with a tint colour over the
@@ -146,7 +146,7 @@ namespace SacculusStrategy
                     for (UT2A = J; UT2A < JM; UT2A++)
                         if (Map[UTA][UT2A].TypeName == "DARKWALL")
                         {
-                            NRA = new Microsoft.Xna.Framework.Rectangle((int)((UTA - StartingAtFieldX) * 40f), (int)((UT2A - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo, 40, 40);
+                            NRA = new Microsoft.Xna.Framework.Rectangle((int)((UTA - StartingAtFieldX) * 40f), (int)((UT2A - StartingAtFieldY) * 40f) + 24, 40, 40);
 
                             // A 2-pixel grey line is drawn straddling each side where the
                             // neighbour is not the same wall, with 1 pixel on each side of the
@@ -170,15 +170,15 @@ namespace SacculusStrategy
                 foreach (System.Collections.Generic.List<Node> NL in Map)
                     foreach (Node NN in NL)
                     {
-                        AN = new Microsoft.Xna.Framework.Rectangle((int)((NN.X - StartingAtFieldX) * 40f), (int)((NN.Y - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo, 40, 40);
+                        AN = new Microsoft.Xna.Framework.Rectangle((int)((NN.X - StartingAtFieldX) * 40f), (int)((NN.Y - StartingAtFieldY) * 40f) + 24, 40, 40);
 
                         if (CONFIGURATION_GFX_WaterGlow)
                         {
                             if (NN.TypeName == "LAVA")
                             {
                                 // The 100-pixel aura is centred on the 40-pixel tile: 20 - 50 =
-                                // -30 on both axes. The +24 is the vertical offset used here in
-                                // place of TurnsToSurviveInNoVanyalo. The two identical draws
+                                // -30 on both axes. The +24 is the map's vertical offset, as in
+                                // the tile passes. The two identical draws
                                 // stack the blended red, which makes lava glow stronger than
                                 // water.
                                 spriteBatch.Draw(imageAura100, new Microsoft.Xna.Framework.Rectangle((int)((NN.X - StartingAtFieldX) * 40f - 30f), (int)((NN.Y - StartingAtFieldY) * 40f + 24f - 30f), 100, 100), Color.Red);
@@ -219,13 +219,13 @@ namespace SacculusStrategy
                                     // perimeter. I1 != 0 and the other tests guard the map edges,
                                     // because this loop includes them.
                                     if (I1 != 0 && !Map[I1 - 1][J1].ReachableAttack)
-                                        FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((I1 - StartingAtFieldX) * 40f) - 1, (int)((J1 - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo, 2, 40), Color.White);
+                                        FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((I1 - StartingAtFieldX) * 40f) - 1, (int)((J1 - StartingAtFieldY) * 40f) + 24, 2, 40), Color.White);
                                     if (J1 != 0 && !Map[I1][J1 - 1].ReachableAttack)
-                                        FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((I1 - StartingAtFieldX) * 40f), (int)((J1 - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo - 1, 40, 2), Color.White);
+                                        FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((I1 - StartingAtFieldX) * 40f), (int)((J1 - StartingAtFieldY) * 40f) + 24 - 1, 40, 2), Color.White);
                                     if (I1 + 1 < MAPWIDTH && !Map[I1 + 1][J1].ReachableAttack)
-                                        FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((I1 - StartingAtFieldX) * 40f) + 39, (int)((J1 - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo, 2, 40), Color.White);
+                                        FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((I1 - StartingAtFieldX) * 40f) + 39, (int)((J1 - StartingAtFieldY) * 40f) + 24, 2, 40), Color.White);
                                     if (J1 + 1 < MAPHEIGHT && !Map[I1][J1 + 1].ReachableAttack)
-                                        FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((I1 - StartingAtFieldX) * 40f), (int)((J1 - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo + 39, 40, 2), Color.White);
+                                        FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((I1 - StartingAtFieldX) * 40f), (int)((J1 - StartingAtFieldY) * 40f) + 24 + 39, 40, 2), Color.White);
                                 }
                             }
                             else
@@ -243,13 +243,13 @@ namespace SacculusStrategy
                                 if (Map[I1][J1].Reachable)
                                 {
                                     if (I1 != 0 && !Map[I1 - 1][J1].Reachable)
-                                        FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((I1 - StartingAtFieldX) * 40f) - 1, (int)((J1 - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo, 2, 40), Color.White);
+                                        FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((I1 - StartingAtFieldX) * 40f) - 1, (int)((J1 - StartingAtFieldY) * 40f) + 24, 2, 40), Color.White);
                                     if (J1 != 0 && !Map[I1][J1 - 1].Reachable)
-                                        FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((I1 - StartingAtFieldX) * 40f), (int)((J1 - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo - 1, 40, 2), Color.White);
+                                        FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((I1 - StartingAtFieldX) * 40f), (int)((J1 - StartingAtFieldY) * 40f) + 24 - 1, 40, 2), Color.White);
                                     if (I1 + 1 < MAPWIDTH && !Map[I1 + 1][J1].Reachable)
-                                        FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((I1 - StartingAtFieldX) * 40f) + 39, (int)((J1 - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo, 2, 40), Color.White);
+                                        FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((I1 - StartingAtFieldX) * 40f) + 39, (int)((J1 - StartingAtFieldY) * 40f) + 24, 2, 40), Color.White);
                                     if (J1 + 1 < MAPHEIGHT && !Map[I1][J1 + 1].Reachable)
-                                        FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((I1 - StartingAtFieldX) * 40f), (int)((J1 - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo + 39, 40, 2), Color.White);
+                                        FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((I1 - StartingAtFieldX) * 40f), (int)((J1 - StartingAtFieldY) * 40f) + 24 + 39, 40, 2), Color.White);
                                 }
                             }
                         }
@@ -294,7 +294,7 @@ namespace SacculusStrategy
                 for (IB = 1; IB < MAPWIDTH - 1; IB++)
                     for (JB = 1; JB < MAPHEIGHT - 1; JB++)
                     {
-                        AN = new Microsoft.Xna.Framework.Rectangle((int)((IB - StartingAtFieldX) * 40f), (int)((JB - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo, 40, 40);
+                        AN = new Microsoft.Xna.Framework.Rectangle((int)((IB - StartingAtFieldX) * 40f), (int)((JB - StartingAtFieldY) * 40f) + 24, 40, 40);
 
                         // Objects on shrouded tiles are skipped. When the mouse is over an object,
                         // its description is put in the status bar. If several objects share a
@@ -325,12 +325,12 @@ namespace SacculusStrategy
                         // span several tiles, for example 200x200 pixels is 5x5 tiles.
                         if (presentLevel.ID == "WHIRLWELL")
                         {
-                            if ((IB == 16 && JB == 23) || (IB == 54 && JB == TurnsToSurviveInNoVanyalo))
-                                spriteBatch.Draw(imageWhirlwell, new Microsoft.Xna.Framework.Rectangle((int)((IB - StartingAtFieldX) * 40f), (int)((JB - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo, 200, 200), Color.White);
+                            if ((IB == 16 && JB == 23) || (IB == 54 && JB == 24))
+                                spriteBatch.Draw(imageWhirlwell, new Microsoft.Xna.Framework.Rectangle((int)((IB - StartingAtFieldX) * 40f), (int)((JB - StartingAtFieldY) * 40f) + 24, 200, 200), Color.White);
                         }
 
                         if (presentLevel.ID == "NOVANYALO" && IB == 9 && JB == 9)
-                            spriteBatch.Draw(imageGreatLibrary, new Microsoft.Xna.Framework.Rectangle((int)((IB - StartingAtFieldX) * 40f), (int)((JB - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo, 120, 240), Color.White);
+                            spriteBatch.Draw(imageGreatLibrary, new Microsoft.Xna.Framework.Rectangle((int)((IB - StartingAtFieldX) * 40f), (int)((JB - StartingAtFieldY) * 40f) + 24, 120, 240), Color.White);
 
                         // Shrouded tiles are filled solid black. Visible tiles next to shroud get
                         // a soft fog edge per side or corner instead. Holding Back suppresses
@@ -354,10 +354,10 @@ namespace SacculusStrategy
                         // the sprite overlaps its inner pixel.
                         if (selectedUnit != null && Map[IB][JB].ReachableAttack && Map[IB][JB].Occupied && OccupiedBy(Map[IB][JB]).Owner == 1)
                         {
-                            FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((IB - StartingAtFieldX) * 40f) - 1, (int)((JB - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo, 2, 40), Color.Red);
-                            FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((IB - StartingAtFieldX) * 40f), (int)((JB - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo - 1, 40, 2), Color.Red);
-                            FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((IB - StartingAtFieldX) * 40f) + 39, (int)((JB - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo, 2, 40), Color.Red);
-                            FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((IB - StartingAtFieldX) * 40f), (int)((JB - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo + 39, 40, 2), Color.Red);
+                            FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((IB - StartingAtFieldX) * 40f) - 1, (int)((JB - StartingAtFieldY) * 40f) + 24, 2, 40), Color.Red);
+                            FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((IB - StartingAtFieldX) * 40f), (int)((JB - StartingAtFieldY) * 40f) + 24 - 1, 40, 2), Color.Red);
+                            FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((IB - StartingAtFieldX) * 40f) + 39, (int)((JB - StartingAtFieldY) * 40f) + 24, 2, 40), Color.Red);
+                            FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((IB - StartingAtFieldX) * 40f), (int)((JB - StartingAtFieldY) * 40f) + 24 + 39, 40, 2), Color.Red);
                         }
 
                         // Enemy units on shrouded tiles are hidden. Units of other owners are
@@ -404,12 +404,12 @@ namespace SacculusStrategy
                     }
 
                 // Parasite projectiles are drawn at full tile size. Other missiles are inset by 10
-                // pixels, with their size taken from TurnsToSurviveInSandStorm.
+                // pixels and drawn 20 pixels square.
                 if (AnimationInProgress && AnimationType == AnimType.MissileShot)
                     if (MovingProjectile.Image == imageParasite)
-                        spriteBatch.Draw(MovingProjectile.Image, new Microsoft.Xna.Framework.Rectangle((int)((MovingProjectile.X - StartingAtFieldX) * 40f), (int)((MovingProjectile.Y - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo, 40, 40), Color.White);
+                        spriteBatch.Draw(MovingProjectile.Image, new Microsoft.Xna.Framework.Rectangle((int)((MovingProjectile.X - StartingAtFieldX) * 40f), (int)((MovingProjectile.Y - StartingAtFieldY) * 40f) + 24, 40, 40), Color.White);
                     else
-                        spriteBatch.Draw(MovingProjectile.Image, new Microsoft.Xna.Framework.Rectangle((int)((MovingProjectile.X - StartingAtFieldX) * 40f) + 10, (int)((MovingProjectile.Y - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo + 10, TurnsToSurviveInSandStorm, TurnsToSurviveInSandStorm), Color.White);
+                        spriteBatch.Draw(MovingProjectile.Image, new Microsoft.Xna.Framework.Rectangle((int)((MovingProjectile.X - StartingAtFieldX) * 40f) + 10, (int)((MovingProjectile.Y - StartingAtFieldY) * 40f) + 24 + 10, 20, 20), Color.White);
 
                 // A while loop with a manual index is used because animations are removed during
                 // iteration. After Remove, the continue skips I2++, so the element that shifted
@@ -423,7 +423,7 @@ namespace SacculusStrategy
 
                         // Delighten animations fill their tile in red, using Duree as the colour's
                         // alpha.
-                        Microsoft.Xna.Framework.Rectangle QR = new Microsoft.Xna.Framework.Rectangle((int)((animation.Position.X - StartingAtFieldX) * 40f), (int)((animation.Position.Y - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo, 40, 40);
+                        Microsoft.Xna.Framework.Rectangle QR = new Microsoft.Xna.Framework.Rectangle((int)((animation.Position.X - StartingAtFieldX) * 40f), (int)((animation.Position.Y - StartingAtFieldY) * 40f) + 24, 40, 40);
                         Color QC = new Color(Color.Red, animation.Duree);
                         FillRectangle(QR, QC);
 
@@ -464,11 +464,11 @@ namespace SacculusStrategy
                         // to form an outline. It is then drawn once in its own colour on top.
                         // Duree is used here as a pixel lift, so the text rises as Duree grows. It
                         // is removed once Duree passes 100.
-                        DrawSuperString(spriteBatch, fontNormal, animation.TextData, new Microsoft.Xna.Framework.Rectangle((int)((animation.Position.X - StartingAtFieldX) * 40f) - 50 + 1, (int)((animation.Position.Y - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo - 1 - (int)(animation.Duree), 140, TurnsToSurviveInSandStorm), Color.Black, TextAlignment.Middle, false, new Vector2(0, 0), out QR);
-                        DrawSuperString(spriteBatch, fontNormal, animation.TextData, new Microsoft.Xna.Framework.Rectangle((int)((animation.Position.X - StartingAtFieldX) * 40f) - 50 - 1, (int)((animation.Position.Y - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo - 1 - (int)(animation.Duree), 140, TurnsToSurviveInSandStorm), Color.Black, TextAlignment.Middle, false, new Vector2(0, 0), out QR);
-                        DrawSuperString(spriteBatch, fontNormal, animation.TextData, new Microsoft.Xna.Framework.Rectangle((int)((animation.Position.X - StartingAtFieldX) * 40f) - 50 - 1, (int)((animation.Position.Y - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo + 1 - (int)(animation.Duree), 140, TurnsToSurviveInSandStorm), Color.Black, TextAlignment.Middle, false, new Vector2(0, 0), out QR);
-                        DrawSuperString(spriteBatch, fontNormal, animation.TextData, new Microsoft.Xna.Framework.Rectangle((int)((animation.Position.X - StartingAtFieldX) * 40f) - 50 + 1, (int)((animation.Position.Y - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo + 1 - (int)(animation.Duree), 140, TurnsToSurviveInSandStorm), Color.Black, TextAlignment.Middle, false, new Vector2(0, 0), out QR);
-                        DrawSuperString(spriteBatch, fontNormal, animation.TextData, new Microsoft.Xna.Framework.Rectangle((int)((animation.Position.X - StartingAtFieldX) * 40f) - 50, (int)((animation.Position.Y - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo - (int)(animation.Duree), 140, TurnsToSurviveInSandStorm), animation.Color, TextAlignment.Middle, false, new Vector2(0, 0), out QR);
+                        DrawSuperString(spriteBatch, fontNormal, animation.TextData, new Microsoft.Xna.Framework.Rectangle((int)((animation.Position.X - StartingAtFieldX) * 40f) - 50 + 1, (int)((animation.Position.Y - StartingAtFieldY) * 40f) + 24 - 1 - (int)(animation.Duree), 140, 20), Color.Black, TextAlignment.Middle, false, new Vector2(0, 0), out QR);
+                        DrawSuperString(spriteBatch, fontNormal, animation.TextData, new Microsoft.Xna.Framework.Rectangle((int)((animation.Position.X - StartingAtFieldX) * 40f) - 50 - 1, (int)((animation.Position.Y - StartingAtFieldY) * 40f) + 24 - 1 - (int)(animation.Duree), 140, 20), Color.Black, TextAlignment.Middle, false, new Vector2(0, 0), out QR);
+                        DrawSuperString(spriteBatch, fontNormal, animation.TextData, new Microsoft.Xna.Framework.Rectangle((int)((animation.Position.X - StartingAtFieldX) * 40f) - 50 - 1, (int)((animation.Position.Y - StartingAtFieldY) * 40f) + 24 + 1 - (int)(animation.Duree), 140, 20), Color.Black, TextAlignment.Middle, false, new Vector2(0, 0), out QR);
+                        DrawSuperString(spriteBatch, fontNormal, animation.TextData, new Microsoft.Xna.Framework.Rectangle((int)((animation.Position.X - StartingAtFieldX) * 40f) - 50 + 1, (int)((animation.Position.Y - StartingAtFieldY) * 40f) + 24 + 1 - (int)(animation.Duree), 140, 20), Color.Black, TextAlignment.Middle, false, new Vector2(0, 0), out QR);
+                        DrawSuperString(spriteBatch, fontNormal, animation.TextData, new Microsoft.Xna.Framework.Rectangle((int)((animation.Position.X - StartingAtFieldX) * 40f) - 50, (int)((animation.Position.Y - StartingAtFieldY) * 40f) + 24 - (int)(animation.Duree), 140, 20), animation.Color, TextAlignment.Middle, false, new Vector2(0, 0), out QR);
                         if (animation.Duree > 100) { SimultaneousAnimations.Remove(animation); continue; }
 
                     }
@@ -501,7 +501,7 @@ namespace SacculusStrategy
 
                         // Here Position.Width and Height count tiles and are multiplied by 40,
                         // unlike the explosion, which treats them as pixels.
-                        spriteBatch.Draw(SimultaneousAnimations[I2].Image, new Microsoft.Xna.Framework.Rectangle((int)((animation.Position.X - StartingAtFieldX) * 40f), (int)((animation.Position.Y - StartingAtFieldY) * 40f) + TurnsToSurviveInNoVanyalo, animation.Position.Width * 40, animation.Position.Height * 40), new Color(Color.White, (float)FadeFactor));
+                        spriteBatch.Draw(SimultaneousAnimations[I2].Image, new Microsoft.Xna.Framework.Rectangle((int)((animation.Position.X - StartingAtFieldX) * 40f), (int)((animation.Position.Y - StartingAtFieldY) * 40f) + 24, animation.Position.Width * 40, animation.Position.Height * 40), new Color(Color.White, (float)FadeFactor));
                         if (animation.End.CompareTo(System.DateTime.Now) == -1) // if expired
                         { SimultaneousAnimations.Remove(animation); continue; } // get rid of this animation
                     }

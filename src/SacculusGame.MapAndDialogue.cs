@@ -83,11 +83,11 @@ namespace SacculusStrategy
                     }
                     if (curSteen == "3")
                     {
-                        curNode = new Node(curx,cury - 1,imageTrees2,"TREES",25, SacculusGame.TurnsToSurviveInSandStorm);
+                        curNode = new Node(curx,cury - 1,imageTrees2,"TREES",25, 20);
                     }
                     if (curSteen == "4")
                     {
-                        curNode = new Node(curx, cury - 1, imageSeldadorWater, "WATER", 3, SacculusGame.TurnsToSurviveInSandStorm);
+                        curNode = new Node(curx, cury - 1, imageSeldadorWater, "WATER", 3, 20);
                     }
                     // A code that is not a number throws here, after the string checks above have
                     // already run.
@@ -132,7 +132,7 @@ namespace SacculusStrategy
                     if (curSteen == "13")
                     {
                         
-                        curNode = new Node(curx,cury-1,imageSwamp,"SWAMP",TurnsToSurviveInSandStorm,25);
+                        curNode = new Node(curx,cury-1,imageSwamp,"SWAMP",20,25);
                     }
                     if (curSteen == "14")
                     {
@@ -171,7 +171,7 @@ namespace SacculusStrategy
                     }
                     if (curSteen == "21")
                     {
-                        curNode = new Node(curx,cury-1,imageDesertTree,"SANDTREES",25,SacculusGame.TurnsToSurviveInSandStorm);
+                        curNode = new Node(curx,cury-1,imageDesertTree,"SANDTREES",25,20);
                     }
                     if (curSteen == "22")
                     {

@@ -82,7 +82,7 @@ namespace SacculusStrategy
                     {
                         Fadetext(obj.onNode, 5, "Ancient Star Gained", Color.Yellow);
                         // Pokud je hvězda v jižní části
-                        if (obj.onNode.Y > TurnsToSurviveInSandStorm)
+                        if (obj.onNode.Y > 20)
                         {
                             AddAchievement("STAR-VANYALOSOUTH");
                             ObjectiveCompleted("OASISSOUTH");
@@ -623,13 +623,10 @@ namespace SacculusStrategy
                                 case "Monster":
                                     {
                                         ObjectiveCompleted("REINFORCEMENTS");
-                                        // Two of these spawn points take their Y coordinate from
-                                        // TurnsToSurviveInNoVanyalo, so they move if that value
-                                        // changes.
-                                        SpawnUnit("Warrior", 0, new Point(37, TurnsToSurviveInNoVanyalo));
+                                        SpawnUnit("Warrior", 0, new Point(37, 24));
                                         SpawnUnit("Warrior", 0, new Point(37, 25));
                                         SpawnUnit("Warrior", 0, new Point(37, 26));
-                                        SpawnUnit("Archer", 0, new Point(39, TurnsToSurviveInNoVanyalo));
+                                        SpawnUnit("Archer", 0, new Point(39, 24));
                                         Unit healer = new Unit("Master Healer", UnitTypes["Master Healer"], Map[39][25], 0);
                                         SpawnUnit(healer);
                                         SpawnUnit("Archer", 0, new Point(39, 26));

@@ -21,16 +21,14 @@ namespace SacculusStrategy {
             //balance was done for 7 turns to survive a sandstorm by default
             //player's red battlemage
             int DAMAGEFIREBALL = 7;
-            // Cooldowns tied to TurnsToSurviveInSandStorm scale with the sandstorm setting rather
-            // than staying fixed.
-            int COOLDOWNFIREBALL = TurnsToSurviveInSandStorm;
-            int COOLDOWNACTIVATEPORTAL = TurnsToSurviveInSandStorm;
+            int COOLDOWNFIREBALL = 20;
+            int COOLDOWNACTIVATEPORTAL = 20;
             int DAMAGEENERGYSPHERE = 3;
             //player's arch priest of baa
             int DAMAGEDARKBALL = 7;
-            int COOLDOWNDARKBALL = TurnsToSurviveInSandStorm;
+            int COOLDOWNDARKBALL = 20;
             //player's master healer
-            int COOLDOWNENERGYSPHERE = TurnsToSurviveInSandStorm;
+            int COOLDOWNENERGYSPHERE = 20;
             int COOLDOWNHEAL = 50;
             //player's druid
             int COOLDOWNSUMMONANIMAL = 50;
@@ -52,13 +50,13 @@ namespace SacculusStrategy {
             GeneralSuperPowers.Add("Leadership", new Superpower("Leadership", "Units you control near this unit deal 1 more damage and are dealt 1 less damage in combat. Effects from multiple Leadership powers do not stack.", false, false, 1, 1, "LEADERSHIP", pixel));
             // The same Superpower instances from GeneralSuperPowers are shared by every type that
             // adds them; Regeneration is made fresh per type because its amount differs.
-            TemplateUnit warrior = new TemplateUnit("Warrior", imageWarrior, imageBigWarrior, 80, TurnsToSurviveInSandStorm, 80, 4, -1, 35);
+            TemplateUnit warrior = new TemplateUnit("Warrior", imageWarrior, imageBigWarrior, 80, 20, 80, 4, -1, 35);
             warrior.Superpowers.Add(new Superpower("Regeneration +1", "If this unit does not move or attack during your turn, then it heals at the end of the turn.", false, false, 1, 0, "REGENERATION", pixel));
             UnitTypes.Add(warrior.Name, warrior);
             TemplateUnit armoredWarrior = new TemplateUnit("Armored Warrior", imageArmoredWarrior, imageBigArmoredWarrior, 80, 35, 60, 8, -1, 35);
             armoredWarrior.Superpowers.Add(new Superpower("Regeneration +3", "If this unit does not move or attack during your turn, then it heals at the end of the turn.", false, false, 3, 0, "REGENERATION", pixel));
             UnitTypes.Add(armoredWarrior.Name, armoredWarrior);
-            UnitTypes.Add("Bandit", new TemplateUnit("Bandit", imageBandit, imageBigBandit, 80, TurnsToSurviveInSandStorm, 80, 6, -1, 35));
+            UnitTypes.Add("Bandit", new TemplateUnit("Bandit", imageBandit, imageBigBandit, 80, 20, 80, 6, -1, 35));
             UnitTypes["Bandit"].Superpowers.Add(new Superpower("Regeneration +1", "If this unit does not move or attack during your turn, then it heals at the end of the turn.", false, false, 1, 0, "REGENERATION", pixel));
             UnitTypes.Add("Monster", new TemplateUnit("Monster", imageMonster, imageBigMonster, 80, 14, 100, 4, -1, 25));
             UnitTypes.Add("Skeleton", new TemplateUnit("Skeleton", imageDarkSkeleton, imageBigSkeleton, 80, 22, 60, 4,-1,25));
@@ -78,7 +76,7 @@ namespace SacculusStrategy {
             UnitTypes.Add(masterHealer.Name, masterHealer);
             UnitTypes.Add("Wolf", new TemplateUnit("Wolf", imageWolf, imageBigWolf, 80, 10, 50, 4,-1,30));
             UnitTypes["Wolf"].TileSpeeds.Add("TREES", 11);
-            UnitTypes.Add("Knight", new TemplateUnit("Knight", imageKnight, imageBigKnight, 130, TurnsToSurviveInSandStorm, 130, 8,-1,60));
+            UnitTypes.Add("Knight", new TemplateUnit("Knight", imageKnight, imageBigKnight, 130, 20, 130, 8,-1,60));
             UnitTypes["Knight"].TileSpeeds.Add("TREES", 60);
             UnitTypes["Knight"].TileSpeeds.Add("SAND", 17);
             UnitTypes["Knight"].TileSpeeds.Add("SANDTREES", 60);
@@ -99,14 +97,14 @@ namespace SacculusStrategy {
             waterElemental.TileSpeeds.Add("DEEPWATER", 3);
             waterElemental.TileSpeeds.Add("DEEPESTWATER", 3);
             waterElemental.TileSpeeds.Add("GRASS", 15);
-            waterElemental.TileSpeeds.Add("DARKFLOOR", TurnsToSurviveInSandStorm);
+            waterElemental.TileSpeeds.Add("DARKFLOOR", 20);
             UnitTypes.Add("Water Elemental", waterElemental);
-            TemplateUnit fireElemental = new TemplateUnit("Fire Elemental", imageFireElemental, 30, TurnsToSurviveInSandStorm, 50, 7,-1,10);
+            TemplateUnit fireElemental = new TemplateUnit("Fire Elemental", imageFireElemental, 30, 20, 50, 7,-1,10);
             fireElemental.TileSpeeds.Add("LAVA", 3);
             fireElemental.TileSpeeds.Add("WATER", 1000);
             fireElemental.TileSpeeds.Add("SAND", 4);
             fireElemental.TileSpeeds.Add("SANDSTORM", 4);
-            fireElemental.TileSpeeds.Add("DARKFLOOR", TurnsToSurviveInSandStorm);
+            fireElemental.TileSpeeds.Add("DARKFLOOR", 20);
             UnitTypes.Add("Fire Elemental", fireElemental);
             TemplateUnit darkGhost = new TemplateUnit("Dark Ghost", imageGhost, 90, 6, 70, 2,-1,30);
             darkGhost.Superpowers.Add(GeneralSuperPowers["Paralyses"]);
@@ -116,11 +114,11 @@ namespace SacculusStrategy {
             redBattlemage.Superpowers.Add(GeneralSuperPowers["Fireball"]);
             redBattlemage.Superpowers.Add(GeneralSuperPowers["Activate Portal"]);
             UnitTypes.Add("Red Battlemage", redBattlemage);
-            TemplateUnit archPriestOfBaa = new TemplateUnit("Arch Priest of Baa", imageWizardBaa, imageBigWizardBaa, 80, TurnsToSurviveInSandStorm, 80, -1,65,COOLDOWNDARKBALL);
+            TemplateUnit archPriestOfBaa = new TemplateUnit("Arch Priest of Baa", imageWizardBaa, imageBigWizardBaa, 80, 20, 80, -1,65,COOLDOWNDARKBALL);
             archPriestOfBaa.Superpowers.Add(GeneralSuperPowers["Darkball"]);
             archPriestOfBaa.Superpowers.Add(new Superpower("Regeneration +5", "If this unit does not move or attack during your turn, then it heals at the end of the turn.", false, false, 5, 0, "REGENERATION", pixel));
             UnitTypes.Add("Arch Priest of Baa", archPriestOfBaa);
-            TemplateUnit druid = new TemplateUnit("Druid", imageWizardGreen, imageBigWizardGreen, 80, TurnsToSurviveInSandStorm, 70, -1,60,COOLDOWNENERGYSPHERE);
+            TemplateUnit druid = new TemplateUnit("Druid", imageWizardGreen, imageBigWizardGreen, 80, 20, 70, -1,60,COOLDOWNENERGYSPHERE);
             // Adding the template before its powers works because the dictionary holds the same
             // object that is changed afterwards.
             UnitTypes.Add("Druid", druid);
@@ -132,7 +130,7 @@ namespace SacculusStrategy {
             // God uses the shorter constructor, with no big image, like the Fire Elemental and
             // Dark Ghost.
             UnitTypes.Add("God", new TemplateUnit("God", imageWizard, 999,999,999,999,999,200));
-            UnitTypes.Add("Water-Folk Soldier", new TemplateUnit("Water-Folk Soldier",imageWaterfolk, imageBigWaterfolk, 40,TurnsToSurviveInSandStorm,0,6,-1,10));
+            UnitTypes.Add("Water-Folk Soldier", new TemplateUnit("Water-Folk Soldier",imageWaterfolk, imageBigWaterfolk, 40,20,0,6,-1,10));
             UnitTypes["Water-Folk Soldier"].TileSpeeds.Add("WATER", 5);
             UnitTypes["Water-Folk Soldier"].TileSpeeds.Add("DEEPWATER", 5);
             UnitTypes["Water-Folk Soldier"].TileSpeeds.Add("DEEPESTWATER", 5);

@@ -416,13 +416,13 @@ namespace SacculusStrategy
               if(IsMouseOver(rectLowerBarNextUnit)) NextUnit();
               if(IsMouseOver(rectUpperMenu)) InGameMenuOpen = true;
               bool clickIsDone = false;
-              if(IsMouseOver(new Rectangle(0,TurnsToSurviveInNoVanyalo,CONST_ScreenWidth,576)))
+              if(IsMouseOver(new Rectangle(0,24,CONST_ScreenWidth,576)))
               {
-                // Tiles are 40 pixels wide; the map area starts TurnsToSurviveInNoVanyalo pixels
+                // Tiles are 40 pixels wide; the map area starts 24 pixels
                 // from the top, and StartingAtFieldX and StartingAtFieldY give the scroll offset
                 // in tiles.
                 int mousex = (int)(((float)ms.X)/40.0f + StartingAtFieldX);
-                int mousey = (int)(((float)(ms.Y - TurnsToSurviveInNoVanyalo))/40.0f + StartingAtFieldY);
+                int mousey = (int)(((float)(ms.Y - 24))/40.0f + StartingAtFieldY);
                 if(mousex >= 0 && mousey >= 0 && mousex < (int)MAPWIDTH && mousey < (int)MAPHEIGHT)
                 {
                   foreach(Unit u in Units)
@@ -445,7 +445,7 @@ namespace SacculusStrategy
           {
             rightHeld = false;
             int mousex = (int)(((float)ms.X)/40.0f + StartingAtFieldX);
-            int mousey = (int)(((float)(ms.Y - TurnsToSurviveInNoVanyalo))/40.0f + StartingAtFieldY);
+            int mousey = (int)(((float)(ms.Y - 24))/40.0f + StartingAtFieldY);
             if(mousex >= 0 && mousey >= 0 && mousex < (int)MAPWIDTH && mousey < (int)MAPHEIGHT)
             {
               if(selectedUnit != null)
