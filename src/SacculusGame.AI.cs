@@ -28,7 +28,7 @@ namespace SacculusStrategy
             {
                 // Owner 1 is the AI side and owner 0 is the player. The same split is used in the
                 // turn and spawn code below.
-                if (unit.Owner == 1 && !unit.AI.AlreadyMoved)
+                if (unit.Owner == Unit.ENEMY && !unit.AI.AlreadyMoved)
                 {
                     // The multipliers below scale the unit's Energy into a search budget. For
                     // example, an Aggressive unit with 20 Energy searches up to 40 AR away, while
@@ -242,7 +242,7 @@ namespace SacculusStrategy
 
             foreach (Unit unit in Units)
             {
-                if (unit.Owner == 0)
+                if (unit.Owner == Unit.PLAYER)
                 {
                     // Each step costs 10 in Manhattan distance, the same scale as a straight move.
                     // For example, a player unit 3 fields to the side and 2 fields up or down
@@ -289,7 +289,7 @@ namespace SacculusStrategy
                     if (Map[x][y].Occupied)
                     {
                         Unit unit = OccupiedBy(Map[x][y]);
-                        if (unit.Owner == 1 && unit.Name != "Oasis Guardian")
+                        if (unit.Owner == Unit.ENEMY && unit.Name != "Oasis Guardian")
                         {
                             // SingleMinded is never downgraded by this method, and the Oasis
                             // Guardian is never changed.
@@ -322,7 +322,7 @@ namespace SacculusStrategy
             while (i < Units.Count)
             {
                 Unit present = Units[i];
-                if (present.Owner == 0)
+                if (present.Owner == Unit.PLAYER)
                 {
                     // Only player units recharge. AI units keep whatever energy they have.
                     present.Energy = present.Type.Energy; //Charging
@@ -344,7 +344,7 @@ namespace SacculusStrategy
                     // An AI unit's paralysis ends right away. A player unit's paralysis lasts one
                     // full player turn: the first pass sets ShouldEndParalysis, and the next pass
                     // clears both flags.
-                    if (present.Owner == 1 || present.ShouldEndParalysis)
+                    if (present.Owner == Unit.ENEMY || present.ShouldEndParalysis)
                     {
                         present.Paralyzed = false;
                         present.ShouldEndParalysis = false;
@@ -674,7 +674,7 @@ namespace SacculusStrategy
 
 
                 Unit present = Units[i];
-                if (present.Owner == 0 && present.Energy >= 10)//Match
+                if (present.Owner == Unit.PLAYER && present.Energy >= 10)//Match
                 {
                     break;
 
@@ -787,7 +787,7 @@ namespace SacculusStrategy
                             if (unit.onNode == node)
                             {
 
-                                if (unit.Owner == 0)
+                                if (unit.Owner == Unit.PLAYER)
                                 {
 
                                     FillRectangle(present, Color.Yellow);

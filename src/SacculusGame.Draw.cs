@@ -268,7 +268,7 @@ namespace SacculusStrategy
                 foreach (Unit UA in Units)
                 {
                     // Enemy units on shrouded tiles get no aura, as the unit pass hides them.
-                    if (UA.Owner == 1 && UA.onNode.Shrouded) continue;
+                    if (UA.Owner == Unit.ENEMY && UA.onNode.Shrouded) continue;
                     if (UA.Type.Name == "Dark Ghost")
                         spriteBatch.Draw(imageAura, new Microsoft.Xna.Framework.Rectangle((int)(UA.onX - StartingAtFieldX * 40f - 80f), (int)(UA.onY - StartingAtFieldY * 40f + 24f - 80f), 200, 200), Color.Black);
                     if (UA.Type.Name == "Master Healer")
@@ -352,7 +352,7 @@ namespace SacculusStrategy
                         // Enemy units (Owner 1) within attack reach of the selected unit get a
                         // full red 2-pixel frame. The frame is drawn before the unit sprite, so
                         // the sprite overlaps its inner pixel.
-                        if (selectedUnit != null && Map[IB][JB].ReachableAttack && Map[IB][JB].Occupied && OccupiedBy(Map[IB][JB]).Owner == 1)
+                        if (selectedUnit != null && Map[IB][JB].ReachableAttack && Map[IB][JB].Occupied && OccupiedBy(Map[IB][JB]).Owner == Unit.ENEMY)
                         {
                             FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((IB - StartingAtFieldX) * 40f) - 1, (int)((JB - StartingAtFieldY) * 40f) + 24, 2, 40), Color.Red);
                             FillRectangle(new Microsoft.Xna.Framework.Rectangle((int)((IB - StartingAtFieldX) * 40f), (int)((JB - StartingAtFieldY) * 40f) + 24 - 1, 40, 2), Color.Red);
@@ -364,7 +364,7 @@ namespace SacculusStrategy
                         // drawn even under shroud.
                         foreach (Unit UA in Units)
                             if (UA.onNode == Map[IB][JB])
-                                if (!(UA.Owner == 1 && UA.onNode.Shrouded))
+                                if (!(UA.Owner == Unit.ENEMY && UA.onNode.Shrouded))
                                 {
                                     // Paralysed units are tinted orange.
                                     Color LC3 = Color.White; if (UA.Paralyzed) LC3 = Color.Orange;
@@ -373,12 +373,12 @@ namespace SacculusStrategy
                                     // The health bar width is proportional to HP. For example, 15
                                     // of 30 HP gives a 20-pixel bar 6 pixels above the sprite.
                                     AML = new Microsoft.Xna.Framework.Rectangle((int)(UA.onX - StartingAtFieldX * 40f), (int)(UA.onY - StartingAtFieldY * 40f + 24f - 6f), (int)(40f * ((float)UA.HP / (float)UA.Type.MaxLife)), 4);
-                                    DrawBorderedRectangle(AML, (UA.Owner == 1) ? Color.Red : (UA.Owner == 0) ? Color.Green : Color.Yellow,
+                                    DrawBorderedRectangle(AML, (UA.Owner == Unit.ENEMY) ? Color.Red : (UA.Owner == Unit.PLAYER) ? Color.Green : Color.Yellow,
                                         Color.Lime, 1);
                                     // The energy bar and attack pips are drawn only for Owner 0
                                     // units. The energy bar sits 3 pixels above the sprite and
                                     // overlaps the lower part of the health bar.
-                                    if (UA.Owner == 0)
+                                    if (UA.Owner == Unit.PLAYER)
                                     {
                                         DrawBorderedRectangle(new Microsoft.Xna.Framework.Rectangle((int)(UA.onX - StartingAtFieldX * 40f), (int)(UA.onY - StartingAtFieldY * 40f + 24f - 3f), (int)(40f * ((float)UA.Energy / UA.Type.Energy)), 4),
                                             Color.Blue, Color.Cyan, 1);
@@ -419,7 +419,7 @@ namespace SacculusStrategy
                 {
                     if (SimultaneousAnimations[I2].Type == AnimType.Delighten)
                     {
-                        Animation animation = (Animation)SimultaneousAnimations[I2];
+                        Animation animation = SimultaneousAnimations[I2];
 
                         // Delighten animations fill their tile in red, using Duree as the colour's
                         // alpha.
@@ -433,17 +433,17 @@ namespace SacculusStrategy
 
                     if (SimultaneousAnimations[I2].Type == AnimType.Explosion)
                     {
-                        Animation animation = (Animation)SimultaneousAnimations[I2];
+                        Animation animation = SimultaneousAnimations[I2];
 
                         DateTime nowTime = DateTime.Now;
                         TimeSpan timeDifference = nowTime.Subtract(animation.Start);
 
-                        float mouseCounter = (float)timeDifference.TotalSeconds;
+                        float elapsedSeconds = (float)timeDifference.TotalSeconds;
 
                         // The scale rises linearly to 1 at half the duration, then falls back to
                         // 0. For example, with Duree 2 seconds, t = 0.5 and t = 1.5 both give 0.5,
                         // and t = 1 gives 1.
-                        float factor = mouseCounter / (animation.Duree / 2f);
+                        float factor = elapsedSeconds / (animation.Duree / 2f);
                         if (factor > 1) factor = 2 - factor;
 
                         // The rectangle stays centred on the tile centre (+20, +20) while it
@@ -458,7 +458,7 @@ namespace SacculusStrategy
                     if (SimultaneousAnimations[I2].Type == AnimType.Fadetext)
                     {
                         Microsoft.Xna.Framework.Rectangle QR;
-                        Animation animation = (Animation)SimultaneousAnimations[I2];
+                        Animation animation = SimultaneousAnimations[I2];
 
                         // The text is drawn four times in black, offset by one pixel diagonally,
                         // to form an outline. It is then drawn once in its own colour on top.
@@ -475,7 +475,7 @@ namespace SacculusStrategy
 
                     if (SimultaneousAnimations[I2].Type == AnimType.Fadeaway)
                     {
-                        Animation animation = (Animation)SimultaneousAnimations[I2];
+                        Animation animation = SimultaneousAnimations[I2];
 
                         double FadeFactor = 1.0;
 
@@ -542,7 +542,7 @@ namespace SacculusStrategy
                 // Enemy count is recomputed every frame. It is also the divisor for the enemy-turn
                 // percentage further down.
                 Enemies_NumberOf = 0;
-                foreach (Unit UA in Units) if (UA.Owner == 1) Enemies_NumberOf++;
+                foreach (Unit UA in Units) if (UA.Owner == Unit.ENEMY) Enemies_NumberOf++;
 
                 spriteBatch.Draw(imageIdentity, new Microsoft.Xna.Framework.Rectangle(15, 4, 16, 16), Color.White);
                 // Own units are all units not owned by 1. The right-hand figure adds YourKilled,
@@ -715,8 +715,8 @@ namespace SacculusStrategy
                     spriteBatch.DrawString(fontSmall, LUnit.Type.Name, new Microsoft.Xna.Framework.Vector2(rectLowerBarMouseOverUnit.X + 140, 635), Color.Black);
 
                     Color LUnitColorBy = Color.White;
-                    if (LUnit.Owner == 1) LUnitColorBy = Color.Red;
-                    spriteBatch.DrawString(fontSmallBold, (LUnit.Owner == 0) ? "Friendly unit" : "Enemy unit", new Microsoft.Xna.Framework.Vector2(rectLowerBarMouseOverUnit.X + 140, 650), LUnitColorBy);
+                    if (LUnit.Owner == Unit.ENEMY) LUnitColorBy = Color.Red;
+                    spriteBatch.DrawString(fontSmallBold, (LUnit.Owner == Unit.PLAYER) ? "Friendly unit" : "Enemy unit", new Microsoft.Xna.Framework.Vector2(rectLowerBarMouseOverUnit.X + 140, 650), LUnitColorBy);
                     spriteBatch.DrawString(fontSmall, "Life:   " + LUnit.HP + " / " + LUnit.Type.MaxLife, new Microsoft.Xna.Framework.Vector2(rectLowerBarMouseOverUnit.X + 140, 665), Color.Black);
                     spriteBatch.DrawString(fontSmall, "Energy: " + (int)LUnit.Energy + " / " + LUnit.Type.Energy, new Microsoft.Xna.Framework.Vector2(rectLowerBarMouseOverUnit.X + 140, 680), Color.Black);
 
@@ -728,7 +728,7 @@ namespace SacculusStrategy
                     }
 
                     // The AI stance is shown only for Owner 1 units.
-                    if (LUnit.Owner == 1)
+                    if (LUnit.Owner == Unit.ENEMY)
                         spriteBatch.DrawString(fontSmall, "Stance: " + LUnit.AI.Aitype.ToString(), new Microsoft.Xna.Framework.Vector2(rectLowerBarMouseOverUnit.X + 140, 735), Color.Black);
 
                     int LX2 = rectLowerBarMouseOverUnit.X + 2;
@@ -1069,10 +1069,10 @@ namespace SacculusStrategy
             // has the energy for.
             if (CONFIGURATION_GraphicMouseCursor)
             {
-                if (fieldNode != null && fieldNode.Occupied && selectedUnit != null && selectedUnit.Owner == 0 && !ContextMenuVisible &&
+                if (fieldNode != null && fieldNode.Occupied && selectedUnit != null && selectedUnit.Owner == Unit.PLAYER && !ContextMenuVisible &&
                     ((
-                        (OccupiedBy(fieldNode).Owner == 1 && fieldNode.ReachableAttack) ||
-                        (OccupiedBy(fieldNode).Owner == 0 && selectedUnit.Type.Name == "Master Healer" && selectedUnit != OccupiedBy(fieldNode) &&
+                        (OccupiedBy(fieldNode).Owner == Unit.ENEMY && fieldNode.ReachableAttack) ||
+                        (OccupiedBy(fieldNode).Owner == Unit.PLAYER && selectedUnit.Type.Name == "Master Healer" && selectedUnit != OccupiedBy(fieldNode) &&
                         CanSuperpowerBeUsed(selectedUnit, GeneralSuperPowers["Heal"], fieldNode) && selectedUnit.Energy >= GeneralSuperPowers["Heal"].Cost)
                     )
                     ))

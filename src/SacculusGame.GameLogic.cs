@@ -124,7 +124,7 @@ namespace SacculusStrategy
 					// Picks the first player-0 unit other than the invoker. If there is none,
 					// dialoguesUnit keeps its previous value.
 					foreach (Unit unit in Units) {
-						if (unit.Owner == 0 && unit != invoker) {
+						if (unit.Owner == Unit.PLAYER && unit != invoker) {
 							dialoguesUnit = unit;
 							break;
 						}
@@ -467,7 +467,7 @@ namespace SacculusStrategy
 
 			foreach (Unit asd in Units)
 			{
-				if (asd.Owner == 1)
+				if (asd.Owner == Unit.ENEMY)
 				{
 					// The base energy comes from the unit type. Difficulty then scales it, for
 					// example 10 becomes 13 on Difficult and 14 on TrueMaster. Only one of the two
@@ -505,12 +505,12 @@ namespace SacculusStrategy
 			
 			foreach (Unit asd in Units)
 			{
-				if (asd.Owner == 1)
+				if (asd.Owner == Unit.ENEMY)
 				{
 					asd.AI.AlreadyMoved = false;
 					
 					foreach (Unit asd2 in Units) {
-						if (asd2.Owner == 0) {
+						if (asd2.Owner == Unit.PLAYER) {
 							// Distance between node coordinates. For example, dx 5 and dy 6 give
 							// about 7.81, which is within range, while dx 6 and dy 6 give about
 							// 8.49, which is not.
@@ -547,7 +547,7 @@ namespace SacculusStrategy
 						// On an occupied node, the copy records whether the occupant belongs to
 						// player 0. This flag is only filled in for occupied nodes and keeps its
 						// cloned value on the others.
-						asdnode.AI_OccupiedByPlayer = OccupiedBy(asd).Owner == 0; 
+						asdnode.AI_OccupiedByPlayer = OccupiedBy(asd).Owner == Unit.PLAYER; 
 					}
 					AIMap[y].Add(asdnode); // put into final maps that are subject to AI manipulation
 				}

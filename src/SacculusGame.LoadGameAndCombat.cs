@@ -244,22 +244,22 @@ namespace SacculusStrategy
       {
         case "FIREBALL":
           if (IsInVisualRange(Map, attacker.onNode, target, attacker.Type.RangedAttackRange))
-            if (target.Occupied && OccupiedBy(target).Owner != 0 /* can only fire on enemies */)
+            if (target.Occupied && OccupiedBy(target).Owner != Unit.PLAYER /* can only fire on enemies */)
               return true;
           break;
         case "DARKBALL":
           if (IsInVisualRange(Map, attacker.onNode, target, attacker.Type.RangedAttackRange))
-            if (target.Occupied && OccupiedBy(target).Owner != 0)
+            if (target.Occupied && OccupiedBy(target).Owner != Unit.PLAYER)
               return true;
           break;
         case "ENERGYSPHERE":
           if (IsInVisualRange(Map, attacker.onNode, target, attacker.Type.RangedAttackRange))
-            if (target.Occupied && OccupiedBy(target).Owner != 0)
+            if (target.Occupied && OccupiedBy(target).Owner != Unit.PLAYER)
               return true;
           break;
         case "HEALING":
           if (IsInVisualRange(Map, attacker.onNode, target, attacker.Type.RangedAttackRange))
-            if (target.Occupied && OccupiedBy(target).Owner == 0)
+            if (target.Occupied && OccupiedBy(target).Owner == Unit.PLAYER)
               return true;
           break;
         case "SEEINGORB":
@@ -544,7 +544,7 @@ namespace SacculusStrategy
       attacker.Energy -= attacker.Type.AttackCost;
       Logg(attacker.Name + " (" + attacker.onNode.X + ":" + attacker.onNode.Y + ") attacks " + defender.Name + " (" + defender.onNode.X + ":" + defender.onNode.Y + ") in melee.");
       // An AI unit, owner 1, left with under 10 energy is marked as done for this turn.
-      if (attacker.Energy < 10 && attacker.Owner == 1)
+      if (attacker.Energy < 10 && attacker.Owner == Unit.ENEMY)
         attacker.AI.AlreadyMoved = true;
       AnimationInProgress = true;
       AnimationType = AnimType.Melee;
@@ -567,7 +567,7 @@ namespace SacculusStrategy
     {
       Play("CROSSBOW");
       attacker.Energy -= attacker.Type.AttackCost;
-      if (attacker.Energy < 10 && attacker.Owner == 1)
+      if (attacker.Energy < 10 && attacker.Owner == Unit.ENEMY)
         attacker.AI.AlreadyMoved = true;
       AnimationInProgress = true;
       AnimationType = AnimType.MissileShot;
@@ -629,7 +629,7 @@ namespace SacculusStrategy
                          MovingProjectile.UnitTarget.onNode.X + ":" + MovingProjectile.UnitTarget.onNode.Y +
                          ") from a distance using projectile " + MovingProjectile.CODENAME + ".");
       // Hitting an AI unit provokes the nearby enemy units as well.
-      if (MovingProjectile.UnitTarget.Owner == 1)
+      if (MovingProjectile.UnitTarget.Owner == Unit.ENEMY)
         SetAllNearEnemyUnitsTo(MovingProjectile.Target, 1, AIType.Provoked);
       if (MovingProjectile.CODENAME != "PARASITE")
       {
@@ -650,7 +650,7 @@ namespace SacculusStrategy
       if (MovingProjectile.Sender == selectedUnit)
         SetReachabilityForUnit(selectedUnit);
       // After an AI shot has landed, control goes back to the AI so it can continue its turn.
-      if (MovingProjectile.Sender.Owner == 1)
+      if (MovingProjectile.Sender.Owner == Unit.ENEMY)
         TriggerAI();
     }
 
@@ -664,21 +664,21 @@ namespace SacculusStrategy
       float attackStrength = (float)strength;
       if (Difficulty == DifficultyLevel.Easy)
       {
-        if (unit.Owner == 0)
+        if (unit.Owner == Unit.PLAYER)
           attackStrength *= 1.3f;
         else
           attackStrength *= 0.7f;
       }
       else if (Difficulty == DifficultyLevel.Difficult)
       {
-        if (unit.Owner == 0)
+        if (unit.Owner == Unit.PLAYER)
           attackStrength *= 0.7f;
         else
           attackStrength *= 1.3f;
       }
       else if (Difficulty == DifficultyLevel.TrueMaster)
       {
-        if (unit.Owner == 0)
+        if (unit.Owner == Unit.PLAYER)
           attackStrength *= 0.6f;
         else
           attackStrength *= 1.4f;

@@ -440,7 +440,7 @@ namespace SacculusStrategy
             }
             // An owner-1 unit left with less than 10 energy is marked as done, so the AI does not
             // pick it again this turn.
-            if (MovingUnit.Energy < 10 && MovingUnit.Owner == 1) MovingUnit.AI.AlreadyMoved = true;
+            if (MovingUnit.Energy < 10 && MovingUnit.Owner == Unit.ENEMY) MovingUnit.AI.AlreadyMoved = true;
             DestroyReachability();
             AnimationInProgress = true;
             AnimationType = AnimType.Movement;

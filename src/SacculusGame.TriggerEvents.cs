@@ -48,7 +48,7 @@ namespace SacculusStrategy
                     // exists, which is why the BONES test excludes -1 as well as requiring a
                     // distance under 50.
                     float distance = FindPath(Map, movedUnit.onNode, obj.onNode, movedUnit, 70, out cesta, false);
-                    if (obj.ID == "BONES" && movedUnit.Owner == 0 && distance < 50 && distance != -1)
+                    if (obj.ID == "BONES" && movedUnit.Owner == Unit.PLAYER && distance < 50 && distance != -1)
                     {
                         SimultaneousAnimations.Add(new Animation(AnimType.Explosion, imageAura, new Rectangle(obj.onNode.X, obj.onNode.Y, 100, 100), 
                             DateTime.Now, DateTime.Now.AddSeconds(5), 5));
@@ -61,7 +61,7 @@ namespace SacculusStrategy
                         Objects.Remove(obj);
                     }
                     // 1.OBJEKT ANCIENT STAR - hráč získá hvězdu pokud je zrovna tam
-                    else if (obj.ID == "ANCIENTSTAR" && movedUnit.Owner == 0 && movedUnit.onNode == obj.onNode && presentLevel.ID != "NOVANYALO")
+                    else if (obj.ID == "ANCIENTSTAR" && movedUnit.Owner == Unit.PLAYER && movedUnit.onNode == obj.onNode && presentLevel.ID != "NOVANYALO")
                     {
                         Fadetext(obj.onNode, 5, "Ancient Star Gained", Color.Yellow);
                         switch (presentLevel.ID)
@@ -78,7 +78,7 @@ namespace SacculusStrategy
                         Objects.Remove(obj);
                     }
                     // 2.OBJEKT ANCIENT STAR NA NOVÉ V ANYALE - hráč získá hvězdu pokud je zrovna tam
-                    else if (obj.ID == "ANCIENTSTAR" && movedUnit.Owner == 0 && movedUnit.onNode == obj.onNode && presentLevel.ID == "NOVANYALO")
+                    else if (obj.ID == "ANCIENTSTAR" && movedUnit.Owner == Unit.PLAYER && movedUnit.onNode == obj.onNode && presentLevel.ID == "NOVANYALO")
                     {
                         Fadetext(obj.onNode, 5, "Ancient Star Gained", Color.Yellow);
                         // Pokud je hvězda v jižní části
@@ -243,7 +243,7 @@ namespace SacculusStrategy
                 if (presentLevel.ID == "INVESTIGATE")
                 {
                     // 2. CIL - Zprava Lukiana od mostu
-                    if (movedUnit.Owner == 0)
+                    if (movedUnit.Owner == Unit.PLAYER)
                         if (movedUnit.onNode == Map[7][17] || (movedUnit.onNode.X > 0 && movedUnit.onNode.Y > 17 && movedUnit.onNode.Y < 26 && movedUnit.onNode.X < 15))
                             if (!ObjectiveIsCompleted("BRIDGE"))
                                 InvokeDialogue(ReturnDialogue("1-BRIDGE", movedUnit));
@@ -253,7 +253,7 @@ namespace SacculusStrategy
                 if (presentLevel.ID == "CAVE")
                 {
                     // 2. CÍL - Najití jeskyně - lepší výhled
-                    if (!ObjectiveIsCompleted("CAVE") && movedUnit.Owner == 0 && movedUnit.onNode.X >= 13)
+                    if (!ObjectiveIsCompleted("CAVE") && movedUnit.Owner == Unit.PLAYER && movedUnit.onNode.X >= 13)
                     {
                         Map[17][10].Shrouded = false;
                         Map[17][11].Shrouded = false;
@@ -267,7 +267,7 @@ namespace SacculusStrategy
                     }
                         
                     // 4. CÍL - Informace v jeskyni - lepší výhled
-                    if (!ObjectiveIsCompleted("INFO") && movedUnit.Owner == 0 && movedUnit.onNode.X >= 20 && movedUnit.onNode.X <= 51 && movedUnit.onNode.Y >= 32 && movedUnit.onNode.Y <= 38)
+                    if (!ObjectiveIsCompleted("INFO") && movedUnit.Owner == Unit.PLAYER && movedUnit.onNode.X >= 20 && movedUnit.onNode.X <= 51 && movedUnit.onNode.Y >= 32 && movedUnit.onNode.Y <= 38)
                     {
                         // This clears the shroud on the whole map. It assumes Map is indexed
                         // [x][y] with at least MAPWIDTH by MAPHEIGHT entries.
@@ -282,7 +282,7 @@ namespace SacculusStrategy
                 if (presentLevel.ID == "ANCIENT")
                 {
                     // 6. CÍL - Naleznutí kůže a konec levelu
-                    if (movedUnit.onNode == Map[31][31] && movedUnit.Owner == 0)
+                    if (movedUnit.onNode == Map[31][31] && movedUnit.Owner == Unit.PLAYER)
                     {
                         ObjectiveCompleted("EXIT");
                     }
@@ -292,7 +292,7 @@ namespace SacculusStrategy
                 if (presentLevel.ID == "FOREST")
                 {
                     // 5. CÍL - Dostat se k poustevníkovi v druidském klášteře
-                    if (movedUnit.Owner == 0 && !ObjectiveIsCompleted("DRUID"))
+                    if (movedUnit.Owner == Unit.PLAYER && !ObjectiveIsCompleted("DRUID"))
                         if (movedUnit.onNode.X >= 11 && movedUnit.onNode.X <= 13 && movedUnit.onNode.Y >= 45 && movedUnit.onNode.Y <= 47)
                             InvokeDialogue(ReturnDialogue("4-HERMIT", movedUnit));
                 }
@@ -301,7 +301,7 @@ namespace SacculusStrategy
                 if (presentLevel.ID == "WHIRLWELL")
                 {
                     // TELEPORTACE společně všech vlastních postav na jinou pozici
-                    if (movedUnit.Owner == 0)
+                    if (movedUnit.Owner == Unit.PLAYER)
                         if (movedUnit.onNode.X >= 16 && movedUnit.onNode.X <= 20 && movedUnit.onNode.Y >= 23 && movedUnit.onNode.Y <= 27)
                         {
                             // The teleport maps the 5x5 source area 16..20 by 23..27 onto a target
@@ -312,7 +312,7 @@ namespace SacculusStrategy
                         }
 
                     // 4. CÍL - mapa!
-                    if (movedUnit.Owner == 0 && !ObjectiveIsCompleted("FIND"))
+                    if (movedUnit.Owner == Unit.PLAYER && !ObjectiveIsCompleted("FIND"))
                         if (movedUnit.onNode.X >= 10 && movedUnit.onNode.X <= 24 && movedUnit.onNode.Y >= 20 && movedUnit.onNode.Y <= 29)
                         {
                             InvokeDialogue(ReturnDialogue("5-FOUND", movedUnit));
@@ -320,7 +320,7 @@ namespace SacculusStrategy
                         }
 
                     // 5. CÍL - dostat se k Vanyalo
-                    if (movedUnit.Owner == 0)
+                    if (movedUnit.Owner == Unit.PLAYER)
                         if (movedUnit.onNode.X >= 53 && movedUnit.onNode.Y  > 23 && !ObjectiveIsCompleted("GETINNOVANYALO"))
                         {
                             InvokeDialogue(ReturnDialogue("5-ENEMIESTALK", movedUnit));
@@ -338,7 +338,7 @@ namespace SacculusStrategy
                     // This matches the tile excluded from TriggerAI above. An owner-1 unit
                     // arriving at 10:15 starts the loss dialogue and does not continue its AI
                     // turn.
-                    if (movedUnit.Owner == 1)
+                    if (movedUnit.Owner == Unit.ENEMY)
                         if (movedUnit.onNode == Map[10][15])
                             InvokeDialogue(ReturnDialogue("6-LOST", movedUnit));
                 }
@@ -347,7 +347,7 @@ namespace SacculusStrategy
                 if (presentLevel.ID == "DESERT")
                 {
                     // 3. CÍL - Potkání tří druidů při SUPERSTORMU
-                    if (movedUnit.Owner == 0 && movedUnit.onNode == Map[12][25] && !ObjectiveIsCompleted("HELP"))
+                    if (movedUnit.Owner == Unit.PLAYER && movedUnit.onNode == Map[12][25] && !ObjectiveIsCompleted("HELP"))
                     {
                         ObjectiveCompleted("HELP");
                         ObjectiveVisible("SPELLS");
@@ -355,7 +355,7 @@ namespace SacculusStrategy
                     }
 
                     // 4.CÍL - Zbytek filmu
-                    if (movedUnit.Owner == 0)
+                    if (movedUnit.Owner == Unit.PLAYER)
                         for (int i = 0; i < Objects.Count; i++)
                         {
                             Objekt obj = Objects[i];
@@ -501,9 +501,9 @@ namespace SacculusStrategy
                 // checks on the island depend on this having run first.
                 movedUnit.onNode.Occupied = false;
                 Logg(movedUnit.Name + " (" + movedUnit.onNode.X + ":" + movedUnit.onNode.Y + ") dies.");
-                if (movedUnit.Owner == 1)
+                if (movedUnit.Owner == Unit.ENEMY)
                     EnemiesKilled++;
-                if (movedUnit.Owner == 0)
+                if (movedUnit.Owner == Unit.PLAYER)
                     YourKilled++;
                 // Both selection references are cleared, so neither keeps pointing at a removed
                 // unit.
@@ -524,12 +524,12 @@ namespace SacculusStrategy
                             break;
                         }
 
-                if (movedUnit.Owner == 0)
+                if (movedUnit.Owner == Unit.PLAYER)
                 {
                     bool IsEmpty = true;
                     foreach (Unit un in Units)
                     {
-                        if (un.Owner == 0)
+                        if (un.Owner == Unit.PLAYER)
                         {
                             IsEmpty = false;
                             break;
@@ -545,7 +545,7 @@ namespace SacculusStrategy
                 {
                     if (movedUnit.Type.Name == "Master Healer")
                         LevelEnded(EndType.Defeat);
-                    if (movedUnit.Owner == 1)
+                    if (movedUnit.Owner == Unit.ENEMY)
                     {
                         // Progress moves to 4 only once both island tiles 26:11 and 27:11 are
                         // empty, which means both guards are dead.
@@ -559,7 +559,7 @@ namespace SacculusStrategy
 
                         bool IsEmpty = true;
                         foreach (Unit un in Units)
-                            if (un.Owner == 1)
+                            if (un.Owner == Unit.ENEMY)
                                 IsEmpty = false;
 
                         // The check TutorialProgress < 5 keeps the last kill from resetting a
@@ -573,12 +573,12 @@ namespace SacculusStrategy
                     }
                 }
 
-                if (presentLevel.ID == "TUTORIAL2" && movedUnit.Owner == 1) // jakýkoli nepřítel zabit -> win
+                if (presentLevel.ID == "TUTORIAL2" && movedUnit.Owner == Unit.ENEMY) // jakýkoli nepřítel zabit -> win
                     LevelEnded(EndType.Victory);
 
                 if (presentLevel.ID == "TUTORIAL3")
                 {
-                    if (movedUnit.Owner == 1 && TutorialProgress == 0) // startPortal - hint, pomocné jednotky, zpřískat vidění, spawn
+                    if (movedUnit.Owner == Unit.ENEMY && TutorialProgress == 0) // startPortal - hint, pomocné jednotky, zpřískat vidění, spawn
                     {
                         SayBox = "You must get to the other side of the island. Unfortunately, some evil spell split it apart. Get to the magical portal and use Magician's Activate Portal to teleport to the other side. Warning! Enemies may be hiding nearby.";
                         Map[16][11].Shrouded = false;
@@ -598,7 +598,7 @@ namespace SacculusStrategy
                         DeshroudByAllUnits();
                         TutorialProgress = 1;
                     }
-                    if (movedUnit.Owner == 0 && movedUnit.Type.Name == "Wizard") // konec pokud se mág rozdělí -> prohra
+                    if (movedUnit.Owner == Unit.PLAYER && movedUnit.Type.Name == "Wizard") // konec pokud se mág rozdělí -> prohra
                         LevelEnded(EndType.Defeat);
                 }
 
@@ -606,10 +606,10 @@ namespace SacculusStrategy
                 {
                     string unitType = movedUnit.Type.Name;
                     bool empty = true;
-                    if (movedUnit.Owner == 1)
+                    if (movedUnit.Owner == Unit.ENEMY)
                     {
                         foreach (Unit u in Units)
-                            if (u.Type.Name == unitType && u.Owner == 1)
+                            if (u.Type.Name == unitType && u.Owner == Unit.ENEMY)
                                 empty = false;
                         // An objective completes only when the last owner-1 unit of the killed
                         // unit's type dies.
@@ -670,7 +670,7 @@ namespace SacculusStrategy
                         if (killer == null)
                         {
                             foreach (Unit u in Units)
-                                if (u.Owner == 0)
+                                if (u.Owner == Unit.PLAYER)
                                 {
                                     killer = u;
                                     break;
@@ -690,7 +690,7 @@ namespace SacculusStrategy
                     {
                         bool empty = true;
                         foreach (Unit u in Units)
-                            if (u.Owner == 1 && u.Type.Name == "Bandit")
+                            if (u.Owner == Unit.ENEMY && u.Type.Name == "Bandit")
                                 empty = false;
                         if (empty)
                         {
@@ -716,7 +716,7 @@ namespace SacculusStrategy
                     {
                         bool empty = true;
                         foreach (Unit u in Units)
-                            if (u.Name == "Simulated Enemy" && u.Owner == 1)
+                            if (u.Name == "Simulated Enemy" && u.Owner == Unit.ENEMY)
                                 empty = false;
                         if (empty)
                             InvokeDialogue(ReturnDialogue("9-SKILLEND", null));
@@ -786,7 +786,7 @@ namespace SacculusStrategy
                 if (deshrouded.Occupied)
                 {
                     Unit units = OccupiedBy(deshrouded);
-                    if (units.Owner == 2)
+                    if (units.Owner == Unit.GAIA)
                         ChangeOwnership(units, 0);
                 }
 

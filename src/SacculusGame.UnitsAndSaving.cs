@@ -204,7 +204,7 @@ namespace SacculusStrategy {
             {
                 Units.Add(new Unit (UnitTypes[type].Name, UnitTypes[type], Map[point.X][point.Y], owner));
                 Logg("DEPRECATED [WW] SpawnUnit: Unit " + UnitTypes[type].Name + " spawned at (" + point.X + ":" + point.Y + ").");
-                if (owner == 0)
+                if (owner == Unit.PLAYER)
                 {
                     // The new unit is the last one in Units, so indexing Count - 1 reaches it
                     // right after Add.
@@ -225,7 +225,7 @@ namespace SacculusStrategy {
             {
                    Units.Add(u);
                    forcenode.Occupied = true;
-                   if (u.Owner == 0)
+                   if (u.Owner == Unit.PLAYER)
                    {
                        DeshroudByUnit(u);
                    }
@@ -253,7 +253,7 @@ namespace SacculusStrategy {
                                 Units.Add(u);
                                 forcenode.Occupied = true;
                                 Logg("ForceSpawnUnit: Unit " + u.Name + " spawned at (" + u.onNode.X + ":" +u.onNode.Y + ").");
-                                if (u.Owner == 0)
+                                if (u.Owner == Unit.PLAYER)
                                 {
                                     DeshroudByUnit(u);
                                 }
@@ -276,7 +276,7 @@ namespace SacculusStrategy {
             // No occupancy check is made here, so the caller must ensure u.onNode is free, or two
             // units end up sharing a tile.
             u.onNode.Occupied = true;
-            if (u.Owner == 0)
+            if (u.Owner == Unit.PLAYER)
             {
                 DeshroudByUnit(u);
             }
@@ -286,7 +286,7 @@ namespace SacculusStrategy {
             ude.Owner = newowner;
             // Only a unit that passes to player 0 lifts fog; the fog a previous owner lifted stays
             // uncovered.
-            if (ude.Owner == 0)
+            if (ude.Owner == Unit.PLAYER)
             {
                 DeshroudByUnit(ude);
             }
@@ -299,7 +299,7 @@ namespace SacculusStrategy {
             {
                 Units.Add(new Unit(name, UnitTypes[type], Map[point.X][point.Y], owner));
                 Units[Units.Count - 1].AI.Aitype = ai;
-                if (owner == 0)
+                if (owner == Unit.PLAYER)
                 {
                     DeshroudByUnit(Units[Units.Count - 1]);
                 }
@@ -312,7 +312,7 @@ namespace SacculusStrategy {
         {
             foreach (Unit u in Units)
             {
-                if (u.Owner == 0)
+                if (u.Owner == Unit.PLAYER)
                 {
                     DeshroudByUnit(u);
                 }
@@ -325,7 +325,7 @@ namespace SacculusStrategy {
         public void DeshroudByUnit(Unit u)
         {
             // Fog is lifted only for player 0, so calls for other owners do nothing.
-            if (u.Owner == 0)
+            if (u.Owner == Unit.PLAYER)
             {
                 u.onNode.Shrouded = false;
                 TestReachView(u);

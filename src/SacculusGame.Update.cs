@@ -428,7 +428,7 @@ namespace SacculusStrategy
                   foreach(Unit u in Units)
                   {
                     // Only units with owner 0 can be selected.
-                    try { if(u.onNode == (Node)Map[mousex][mousey] && u.Owner == 0) { TriggerEvents("UNITSELECTED", u); clickIsDone = true; break; } } catch { break; }
+                    try { if(u.onNode == (Node)Map[mousex][mousey] && u.Owner == Unit.PLAYER) { TriggerEvents("UNITSELECTED", u); clickIsDone = true; break; } } catch { break; }
                   }
                 }
                 // A map click that does not hit an own unit clears the selection.
@@ -481,7 +481,7 @@ namespace SacculusStrategy
                   for(int i=0;i<Units.Count;i++)
                   {
                     Unit u = Units[i];
-                    if(u.Owner == 1 && u.onNode == (Node)Map[mousex][mousey] && selectedUnit.Type.RangedAttackRange == -1)
+                    if(u.Owner == Unit.ENEMY && u.onNode == (Node)Map[mousex][mousey] && selectedUnit.Type.RangedAttackRange == -1)
                     {
                       List<Node> path = new List<Node>();
                       double cost = FindPath(Map,selectedUnit.onNode,Map[mousex][mousey],(Unit)selectedUnit,selectedUnit.Energy,out path,true);
@@ -501,7 +501,7 @@ namespace SacculusStrategy
                         else StartMovement(selectedUnit,path[path.Count-2],u);
                       }
                     }
-                    if(u.Owner == 1 && u.onNode == (Node)Map[mousex][mousey] && selectedUnit.Type.RangedAttackRange != -1)
+                    if(u.Owner == Unit.ENEMY && u.onNode == (Node)Map[mousex][mousey] && selectedUnit.Type.RangedAttackRange != -1)
                     {
                       List<Node> target = BresenhamLine(Map,selectedUnit.onNode.X,u.onNode.X,selectedUnit.onNode.Y,u.onNode.Y);
                       bool visual = IsInVisualRange(target,u.onNode,selectedUnit.Type.RangedAttackRange);
@@ -630,7 +630,7 @@ namespace SacculusStrategy
                 MovingUnit.onY = MovingUnit.onNode.Y * 40;
                 // An enemy unit stepping from one shrouded tile to another jumps at once, with no
                 // visible animation.
-                if(target.Shrouded && MovingUnit.Owner != 0 && MovingUnit.onNode.Shrouded) RestsXMovement = RestsYMovement = 0;
+                if(target.Shrouded && MovingUnit.Owner != Unit.PLAYER && MovingUnit.onNode.Shrouded) RestsXMovement = RestsYMovement = 0;
                 DeshroudByUnit(MovingUnit);
                 MovingUnit.onNode = target;
                 MovingUnit.onNode.Occupied = true;
@@ -641,7 +641,7 @@ namespace SacculusStrategy
                 AnimationInProgress = false;
                 MovingUnit.onX = MovingUnit.onNode.X * 40;
                 MovingUnit.onY = MovingUnit.onNode.Y * 40;
-                if(MovingUnit == selectedUnit && MovingUnit.Owner == 0)
+                if(MovingUnit == selectedUnit && MovingUnit.Owner == Unit.PLAYER)
                 {
                   DeshroudByUnit(MovingUnit);
                   SetReachabilityForUnit(MovingUnit);
