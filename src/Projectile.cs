@@ -48,8 +48,8 @@ namespace SacculusStrategy
                 // Horizontal shots move at 4 a step, not 5. A target on the same tile as the
                 // origin also goes to -4.
                 if (target.X > origin.X)
-                    SpeedX = (float)4; else SpeedX = (float)-4;
-                SpeedY = (float)0;
+                    SpeedX = 4; else SpeedX = -4;
+                SpeedY = 0;
 
             }
         }

@@ -627,13 +627,13 @@ namespace SacculusStrategy
 				RealTurnsToSurviveInNoVanyalo = TurnsToSurviveInNoVanyalo;
 				
 				if (Difficulty == DifficultyLevel.Easy)
-					RealTurnsToSurviveInNoVanyalo = (int)((float)RealTurnsToSurviveInNoVanyalo * 0.8f);
+					RealTurnsToSurviveInNoVanyalo = (int)(RealTurnsToSurviveInNoVanyalo * 0.8f);
 				
 				if (Difficulty == DifficultyLevel.Difficult)
-					RealTurnsToSurviveInNoVanyalo = (int)((float)RealTurnsToSurviveInNoVanyalo * 1.2f);
+					RealTurnsToSurviveInNoVanyalo = (int)(RealTurnsToSurviveInNoVanyalo * 1.2f);
 				
 				if (Difficulty == DifficultyLevel.TrueMaster)
-					RealTurnsToSurviveInNoVanyalo = (int)((float)RealTurnsToSurviveInNoVanyalo * 1.4f);
+					RealTurnsToSurviveInNoVanyalo = (int)(RealTurnsToSurviveInNoVanyalo * 1.4f);
 				
 				#endregion
 			}
@@ -757,13 +757,13 @@ namespace SacculusStrategy
 				RealTurnsToSurviveInSandstorm = TurnsToSurviveInSandStorm;
 				
 				if (Difficulty == DifficultyLevel.Easy)
-					RealTurnsToSurviveInSandstorm = (int)((float)RealTurnsToSurviveInSandstorm * 0.8f);
+					RealTurnsToSurviveInSandstorm = (int)(RealTurnsToSurviveInSandstorm * 0.8f);
 				
 				if (Difficulty == DifficultyLevel.Difficult)
-					RealTurnsToSurviveInSandstorm = (int)((float)RealTurnsToSurviveInSandstorm * 1.2f);
+					RealTurnsToSurviveInSandstorm = (int)(RealTurnsToSurviveInSandstorm * 1.2f);
 				
 				if (Difficulty == DifficultyLevel.TrueMaster)
-					RealTurnsToSurviveInSandstorm = (int)((float)RealTurnsToSurviveInSandstorm * 1.4f);
+					RealTurnsToSurviveInSandstorm = (int)(RealTurnsToSurviveInSandstorm * 1.4f);
 			}
 			
 			if (presentLevel.ID == "BATTLEFIELD")

@@ -372,7 +372,7 @@ namespace SacculusStrategy
                                     spriteBatch.Draw(UA.Type.Image, new Microsoft.Xna.Framework.Rectangle((int)(UA.onX - StartingAtFieldX * 40f), (int)(UA.onY - StartingAtFieldY * 40f + 24f), 40, 40), LC3);
                                     // The health bar width is proportional to HP. For example, 15
                                     // of 30 HP gives a 20-pixel bar 6 pixels above the sprite.
-                                    AML = new Microsoft.Xna.Framework.Rectangle((int)(UA.onX - StartingAtFieldX * 40f), (int)(UA.onY - StartingAtFieldY * 40f + 24f - 6f), (int)(40f * ((float)UA.HP / (float)UA.Type.MaxLife)), 4);
+                                    AML = new Microsoft.Xna.Framework.Rectangle((int)(UA.onX - StartingAtFieldX * 40f), (int)(UA.onY - StartingAtFieldY * 40f + 24f - 6f), (int)(40f * ((float)UA.HP / UA.Type.MaxLife)), 4);
                                     DrawBorderedRectangle(AML, (UA.Owner == Unit.ENEMY) ? Color.Red : (UA.Owner == Unit.PLAYER) ? Color.Green : Color.Yellow,
                                         Color.Lime, 1);
                                     // The energy bar and attack pips are drawn only for Owner 0

@@ -661,7 +661,7 @@ namespace SacculusStrategy
     /// </summary>
     private int DealDamage(Unit unit, Unit target, int strength)
     {
-      float attackStrength = (float)strength;
+      float attackStrength = strength;
       if (Difficulty == DifficultyLevel.Easy)
       {
         if (unit.Owner == Unit.PLAYER)
@@ -687,7 +687,7 @@ namespace SacculusStrategy
       if (target.Type.Name == "Fire Elemental")
         if (unit.Type.Name == "Red Battlemage" || unit.Type.Name == "Fire Elemental")
           attackStrength *= 0.3f;
-      float owna = (float)unit.HP / (float)unit.Type.MaxLife;
+      float owna = (float)unit.HP / unit.Type.MaxLife;
       if (owna < 0.1f)
         owna = 0.1f;
       // Scales damage by the attacker's own health: 1 + log10(HP/MaxLife). Full health gives x1,

@@ -57,14 +57,14 @@ namespace SacculusStrategy
                 {
                     //Parse
                     int commaidx = curLine.IndexOf(',');
-                    string curSteen = "";
+                    string curTileCode = "";
                     if (commaidx != -1)
                     {
-                        curSteen = curLine.Substring(0, commaidx).Trim();
+                        curTileCode = curLine.Substring(0, commaidx).Trim();
                     }
                     else
                     {
-                        curSteen = curLine.Trim();
+                        curTileCode = curLine.Trim();
                     }
                     //Take line apart
                     curLine = curLine.Substring(commaidx + 1);
@@ -72,85 +72,85 @@ namespace SacculusStrategy
 
                     Node curNode = new Node(curx, cury - 1, imageSkeleton,"NONE",1,1);
 
-                    if (curSteen == "1")
+                    if (curTileCode == "1")
                     {
                         curNode = new Node(curx, cury - 1, imageSeldadorBorder, "WALL", 9999, 9999);
                     }
 
-                    if (curSteen == "2")
+                    if (curTileCode == "2")
                     {
                         curNode = new Node(curx, cury - 1, imageVelrevikGrass, "GRASS", 10, 10);
                     }
-                    if (curSteen == "3")
+                    if (curTileCode == "3")
                     {
                         curNode = new Node(curx,cury - 1,imageTrees2,"TREES",25, 20);
                     }
-                    if (curSteen == "4")
+                    if (curTileCode == "4")
                     {
                         curNode = new Node(curx, cury - 1, imageSeldadorWater, "WATER", 3, 20);
                     }
                     // A code that is not a number throws here, after the string checks above have
                     // already run.
-                    int steenNumber = int.Parse(curSteen);
+                    int tileCodeNumber = int.Parse(curTileCode);
                     // Codes 5 to 10 are all ROAD with the same costs and differ only in image.
-                    if (steenNumber >= 5 && steenNumber <= 10)
+                    if (tileCodeNumber >= 5 && tileCodeNumber <= 10)
                     {
                         curNode = new Node(curx,cury - 1,imageSeldadorRoadH,"ROAD",7,5);
-                        if (steenNumber == 5)
+                        if (tileCodeNumber == 5)
                         {
                             curNode.Image = imageSeldadorRoadJD;
                         }
-                        if (steenNumber == 6)
+                        if (tileCodeNumber == 6)
                         {
                             curNode.Image = imageSeldadorRoadH;
                         }
-                        if (steenNumber == 7)
+                        if (tileCodeNumber == 7)
                         {
                             curNode.Image = imageSeldadorRoadJD;
                         }
-                        if (steenNumber == 8)
+                        if (tileCodeNumber == 8)
                         {
                             curNode.Image = imageSeldadorRoadJU;
                         }
-                        if (steenNumber == 9)
+                        if (tileCodeNumber == 9)
                         {
                             curNode.Image = imageSeldadorRoadJU;
                         }
-                        if (steenNumber == 10)
+                        if (tileCodeNumber == 10)
                         {
                             curNode.Image = imageSeldadorRoadV;
                         }
                     }
-                    if (curSteen == "11")
+                    if (curTileCode == "11")
                     {
                         curNode = new Node(curx,cury-1,imageSeldadorWater2,"DEEPWATER",4,30);
                     }
-                    if (curSteen == "12")
+                    if (curTileCode == "12")
                     {
                         curNode = new Node(curx,cury-1,imageSeldadorWater3,"DEEPESTWATER",5,9999);
                     }
-                    if (curSteen == "13")
+                    if (curTileCode == "13")
                     {
                         
                         curNode = new Node(curx,cury-1,imageSwamp,"SWAMP",20,25);
                     }
-                    if (curSteen == "14")
+                    if (curTileCode == "14")
                     {
                         curNode = new Node(curx,cury-1,imageSeldadorHouse,"HOUSE",9999,9999);
                     }
-                    if (curSteen == "15")
+                    if (curTileCode == "15")
                     {
                         curNode = new Node(curx,cury-1,imageSeldadorHouseDestroyed,"HOUSE",9999,9999);
                     }
-                    if (curSteen == "16")
+                    if (curTileCode == "16")
                     {
                         curNode = new Node(curx,cury-1,imageSeldadorChurchDestroyed,"HOUSE",4,9999);
                     }
-                    if (curSteen == "17")
+                    if (curTileCode == "17")
                     {
                         curNode = new Node(curx,cury-1,imageCaveWallBlack,"DARKWALL",9999,9999);
                     }
-                    if (curSteen == "18")
+                    if (curTileCode == "18")
                     {
                         curNode = new Node(curx,cury-1,imageSeldadorCaveFloor,"DARKFLOOR",13,10);
                         // The DESERT level gives cave floor a higher see cost of 35 and walk cost
@@ -161,23 +161,23 @@ namespace SacculusStrategy
                             curNode.Walkdifficulty = 15;
                         }
                     }
-                    if (curSteen == "19")
+                    if (curTileCode == "19")
                     {
                         curNode = new Node(curx,cury-1,imageLava,"LAVA",4,9999);
                     }
-                    if (curSteen == "20")
+                    if (curTileCode == "20")
                     {
                         curNode = new Node(curx,cury - 1,imageDesert,"SAND",10,7);
                     }
-                    if (curSteen == "21")
+                    if (curTileCode == "21")
                     {
                         curNode = new Node(curx,cury-1,imageDesertTree,"SANDTREES",25,20);
                     }
-                    if (curSteen == "22")
+                    if (curTileCode == "22")
                     {
                         curNode = new Node(curx,cury-1,imageSeldadorChurch,"HOUSE",25,25);
                     }
-                    if (curSteen == "23")
+                    if (curTileCode == "23")
                     {
                         curNode = new Node(curx,cury-1,imageEndTurn,"STRANGE",4,1000);
                         // On the WHIRLWELL level, code 23 is ordinary cave floor instead.
@@ -186,19 +186,19 @@ namespace SacculusStrategy
                             curNode = new Node(curx,cury-1,imageSeldadorCaveFloor,"DARKFLOOR",13,10);
                         }
                     }
-                    if (curSteen == "25")
+                    if (curTileCode == "25")
                     {
                         curNode=new Node(curx,cury-1,imageDesertHouse,"HOUSE",9999,9999);
                     }
-                    if (curSteen == "26")
+                    if (curTileCode == "26")
                     {
                         curNode = new Node(curx,cury-1,imageDesertHouse2,"HOUSE",9999,9999);
                     }
-                    if (curSteen == "24")
+                    if (curTileCode == "24")
                     {
                         curNode=new Node(curx,cury-1,imageDesertHouse3,"HOUSE",9999,9999);
                     }
-                    if (curSteen == "27")
+                    if (curTileCode == "27")
                     {
                         curNode = new Node(curx,cury - 1,imageSandstorm1,"SANDSTORM",60,30);
                     }
@@ -393,11 +393,10 @@ namespace SacculusStrategy
                     case "1-BRIDGE-REVEAL":
                         // The spawned unit becomes the speaker of lines 2 and 4, so the dialogue
                         // for this action must have at least five lines.
-                        var curUnit = new Unit("Byron, Loenian Spy", UnitTypes["Warrior"], Map[8][17], (byte)0);
-                        dialoguesUnit = curUnit;
+                        dialoguesUnit = new Unit("Byron, Loenian Spy", UnitTypes["Warrior"], Map[8][17], 0);
                         dialogueDisplayed.Text[2].Speaker = dialoguesUnit;
                         dialogueDisplayed.Text[4].Speaker = dialoguesUnit;
-                        ForceSpawnUnit(curUnit);
+                        ForceSpawnUnit(dialoguesUnit);
                         break;
                     case "1-BRIDGE-DONE":
                         ObjectiveCompleted("BRIDGE");
@@ -435,8 +434,7 @@ namespace SacculusStrategy
                     case "4-HERMIT-APPEAR":
                         // The Hermit speaks lines 2, 4 and 6, so this dialogue needs at least
                         // seven lines.
-                        var curUnit2 = new Unit("Hermit", UnitTypes["Druid"], Map[12][46], (byte)0);
-                        dialoguesUnit = curUnit2;
+                        dialoguesUnit = new Unit("Hermit", UnitTypes["Druid"], Map[12][46], 0);
                         dialogueDisplayed.Text[2].Speaker = dialoguesUnit;
                         dialogueDisplayed.Text[4].Speaker = dialoguesUnit;
                         dialogueDisplayed.Text[6].Speaker = dialoguesUnit;
@@ -458,9 +456,9 @@ namespace SacculusStrategy
                     case "9-WAIT":
                         ObjectiveCompleted("WAITINGSTART");
                         ObjectiveVisible("WAITING");
-                        ForceSpawnUnit(new Unit("Monster",UnitTypes["Monster"],Map[2][2],(byte)1,AIType.SingleMinded));
-                        ForceSpawnUnit(new Unit("Monster",UnitTypes["Monster"],Map[2][3],(byte)1,AIType.SingleMinded));
-                        ForceSpawnUnit(new Unit("Monster",UnitTypes["Monster"],Map[3][3],(byte)1,AIType.SingleMinded));
+                        ForceSpawnUnit(new Unit("Monster",UnitTypes["Monster"],Map[2][2],1,AIType.SingleMinded));
+                        ForceSpawnUnit(new Unit("Monster",UnitTypes["Monster"],Map[2][3],1,AIType.SingleMinded));
+                        ForceSpawnUnit(new Unit("Monster",UnitTypes["Monster"],Map[3][3],1,AIType.SingleMinded));
                         // The test of patience ends a random 10 to 19 turns from now, because the
                         // upper bound of Random.Next is exclusive.
                         Finale_TurnWhenTestOfPatienceEnds = TurnsElapsed + rgen.Next(10,20);

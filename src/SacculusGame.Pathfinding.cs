@@ -414,7 +414,7 @@ namespace SacculusStrategy
             float error = 0;
             // For a vertical or single-point line deltaX is 0 here only when deltaY is also 0,
             // giving NaN; the comparison below is then false and y never moves.
-            float deltaError = ((float)deltaY / (float)deltaX);
+            float deltaError = ((float)deltaY / deltaX);
             int yStep;
             int y = y0;
             if (y0 < y1) { yStep = 1; } else { yStep = -1; }

@@ -316,7 +316,7 @@ namespace SacculusStrategy
                         // WAIT is relative to the previous scheduled time, not to the current
                         // time. This means delays chain without drift, but the wait counts from
                         // when the last command was due, not from when this frame runs.
-                        NewSceneCommandAt = NewSceneCommandAt.AddMilliseconds((double)SC.EndAfter);
+                        NewSceneCommandAt = NewSceneCommandAt.AddMilliseconds(SC.EndAfter);
                         break;
                     case "WAITFOR":
                         // WAITFOR is measured from Start, the moment the music began, so captions
@@ -359,7 +359,7 @@ namespace SacculusStrategy
                         // For example, a 4000 ms zoom becomes 240 ticks. Zoom progress is counted
                         // in drawn frames rather than wall time, so a slow frame rate stretches
                         // the move.
-                        float Duration = ((float)SC.EndAfter) * 0.06f;
+                        float Duration = SC.EndAfter * 0.06f;
                         // If the duration rounds to zero ticks, the per-tick steps below divide by
                         // a fraction and the countdown starts at 0. The decrement then goes
                         // negative, never equals 0, and the zoom never stops.

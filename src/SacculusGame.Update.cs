@@ -421,14 +421,14 @@ namespace SacculusStrategy
                 // Tiles are 40 pixels wide; the map area starts 24 pixels
                 // from the top, and StartingAtFieldX and StartingAtFieldY give the scroll offset
                 // in tiles.
-                int mousex = (int)(((float)ms.X)/40.0f + StartingAtFieldX);
-                int mousey = (int)(((float)(ms.Y - 24))/40.0f + StartingAtFieldY);
-                if(mousex >= 0 && mousey >= 0 && mousex < (int)MAPWIDTH && mousey < (int)MAPHEIGHT)
+                int mousex = (int)(ms.X/40.0f + StartingAtFieldX);
+                int mousey = (int)((ms.Y - 24)/40.0f + StartingAtFieldY);
+                if(mousex >= 0 && mousey >= 0 && mousex < MAPWIDTH && mousey < MAPHEIGHT)
                 {
                   foreach(Unit u in Units)
                   {
                     // Only units with owner 0 can be selected.
-                    try { if(u.onNode == (Node)Map[mousex][mousey] && u.Owner == Unit.PLAYER) { TriggerEvents("UNITSELECTED", u); clickIsDone = true; break; } } catch { break; }
+                    try { if(u.onNode == Map[mousex][mousey] && u.Owner == Unit.PLAYER) { TriggerEvents("UNITSELECTED", u); clickIsDone = true; break; } } catch { break; }
                   }
                 }
                 // A map click that does not hit an own unit clears the selection.
@@ -444,9 +444,9 @@ namespace SacculusStrategy
           else if(rightHeld)
           {
             rightHeld = false;
-            int mousex = (int)(((float)ms.X)/40.0f + StartingAtFieldX);
-            int mousey = (int)(((float)(ms.Y - 24))/40.0f + StartingAtFieldY);
-            if(mousex >= 0 && mousey >= 0 && mousex < (int)MAPWIDTH && mousey < (int)MAPHEIGHT)
+            int mousex = (int)(ms.X/40.0f + StartingAtFieldX);
+            int mousey = (int)((ms.Y - 24)/40.0f + StartingAtFieldY);
+            if(mousex >= 0 && mousey >= 0 && mousex < MAPWIDTH && mousey < MAPHEIGHT)
             {
               if(selectedUnit != null)
               {
@@ -467,12 +467,12 @@ namespace SacculusStrategy
                   List<Node> path = new List<Node>();
                   // A cost of -1 means no path; the move is allowed only when the cost fits the
                   // unit's energy.
-                  float cost = FindPath(Map,selectedUnit.onNode,Map[mousex][mousey],(Unit)selectedUnit,selectedUnit.Energy,out path,false);
+                  float cost = FindPath(Map,selectedUnit.onNode,Map[mousex][mousey],selectedUnit,selectedUnit.Energy,out path,false);
                   if( cost <= selectedUnit.Energy && cost != -1)
                   {
                     // With ranged superpowers on offer, the move is added as the first context
                     // menu entry instead of being started at once.
-                    if(!ContextMenuVisible) StartMovement(selectedUnit,(Node)Map[mousex][mousey]);
+                    if(!ContextMenuVisible) StartMovement(selectedUnit,Map[mousex][mousey]);
                     else ContextMenuOptions.Insert(0,new Superpower("Move","Move to the selected tile",true,false,0,0,"WALK",imagePowerFootPrint));
                   }
                 }
@@ -481,10 +481,10 @@ namespace SacculusStrategy
                   for(int i=0;i<Units.Count;i++)
                   {
                     Unit u = Units[i];
-                    if(u.Owner == Unit.ENEMY && u.onNode == (Node)Map[mousex][mousey] && selectedUnit.Type.RangedAttackRange == -1)
+                    if(u.Owner == Unit.ENEMY && u.onNode == Map[mousex][mousey] && selectedUnit.Type.RangedAttackRange == -1)
                     {
                       List<Node> path = new List<Node>();
-                      double cost = FindPath(Map,selectedUnit.onNode,Map[mousex][mousey],(Unit)selectedUnit,selectedUnit.Energy,out path,true);
+                      double cost = FindPath(Map,selectedUnit.onNode,Map[mousex][mousey],selectedUnit,selectedUnit.Energy,out path,true);
                       if(cost == -1) continue;
                       // The start node is put in front of the path so that a count of 2 means the
                       // enemy is on an adjacent tile and no movement is needed before striking.
@@ -501,7 +501,7 @@ namespace SacculusStrategy
                         else StartMovement(selectedUnit,path[path.Count-2],u);
                       }
                     }
-                    if(u.Owner == Unit.ENEMY && u.onNode == (Node)Map[mousex][mousey] && selectedUnit.Type.RangedAttackRange != -1)
+                    if(u.Owner == Unit.ENEMY && u.onNode == Map[mousex][mousey] && selectedUnit.Type.RangedAttackRange != -1)
                     {
                       List<Node> target = BresenhamLine(Map,selectedUnit.onNode.X,u.onNode.X,selectedUnit.onNode.Y,u.onNode.Y);
                       bool visual = IsInVisualRange(target,u.onNode,selectedUnit.Type.RangedAttackRange);
@@ -532,8 +532,8 @@ namespace SacculusStrategy
             // The projectile covers one fortieth of its speed each update and is done when it has
             // reached or passed the target on both axes, taking the sign of its speed into
             // account.
-            MovingProjectile.X += MovingProjectile.SpeedX/(float)40.0f;
-            MovingProjectile.Y += MovingProjectile.SpeedY/(float)40.0f;
+            MovingProjectile.X += MovingProjectile.SpeedX/40.0f;
+            MovingProjectile.Y += MovingProjectile.SpeedY/40.0f;
             bool xVictory = false, yVictory = false;
             if(MovingProjectile.SpeedX >= 0)
             {
@@ -561,7 +561,7 @@ namespace SacculusStrategy
           }
           if(AnimationType == AnimType.Melee)
           {
-            float realMovSpeed = (movspeed/(float)2.0f);
+            float realMovSpeed = (movspeed/2.0f);
             // RestsXMovement is reused here as the lunge phase flag (0 is forward, 1 is back) and
             // RestsYMovement as the distance covered, so both must be zero when a melee attack
             // starts.
@@ -613,7 +613,7 @@ namespace SacculusStrategy
                 // visible step.
                 if(!MovingUnit.onNode.Shrouded && AI_LastTileIWalkedAccrossWasShrouded)
                 {
-                  CenterOn((Node)MovingUnit.onNode,false);
+                  CenterOn(MovingUnit.onNode,false);
                   AI_LastTileIWalkedAccrossWasShrouded = false;
                 }
                 if(MovingUnit.onNode.Shrouded) AI_LastTileIWalkedAccrossWasShrouded = true;
