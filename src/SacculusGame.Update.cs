@@ -83,12 +83,12 @@ namespace SacculusStrategy
             {
               b.X += b.XSpeed;
               b.Y += b.YSpeed;
-              // Each wall clamps the ball and reverses one speed component; the field is 1024 by
-              // 768 pixels.
+              // Each wall clamps the ball and reverses one speed component; the field is the
+              // whole screen.
               if(b.X < 0) {b.X = 0; b.XSpeed = -b.XSpeed;};
               if(b.Y < 0) {b.Y = 0; b.YSpeed = -b.YSpeed;};
-              if(b.X > 1024) {b.X = 1024; b.XSpeed = -b.XSpeed;};
-              if(b.Y > 768) {b.Y = 768; b.YSpeed = -b.YSpeed;};
+              if(b.X > CONST_ScreenWidth) {b.X = CONST_ScreenWidth; b.XSpeed = -b.XSpeed;};
+              if(b.Y > CONST_ScreenHeight) {b.Y = CONST_ScreenHeight; b.YSpeed = -b.YSpeed;};
             }
             // Keys for the ball screen act on release, using the held flags set below.
             if(BALLS_enterHeld && ks.IsKeyUp(Keys.Enter))
@@ -328,7 +328,7 @@ namespace SacculusStrategy
         if(ks.IsKeyDown(Keys.F9)) F9Held = true;
         if(ks.IsKeyDown(Keys.F8) && TurnPhase == Turn.Player && selectedUnit != null)
         {
-          selectedUnit.Type = (TemplateUnit)UnitTypes["God"];
+          selectedUnit.Type = UnitTypes["God"];
           selectedUnit.HP = selectedUnit.Type.MaxLife;
           selectedUnit.Energy = selectedUnit.Type.Energy;
           selectedUnit.Name = "Cheatygod";
