@@ -465,30 +465,30 @@ namespace SacculusStrategy
 			
 			AI_NothingHasBeenDone = true;
 
-			foreach (Unit asd in Units)
+			foreach (Unit unit in Units)
 			{
-				if (asd.Owner == Unit.ENEMY)
+				if (unit.Owner == Unit.ENEMY)
 				{
 					// The base energy comes from the unit type. Difficulty then scales it, for
 					// example 10 becomes 13 on Difficult and 14 on TrueMaster. Only one of the two
 					// multipliers applies, because Difficulty holds a single value.
-					asd.Energy = asd.Type.Energy;
+					unit.Energy = unit.Type.Energy;
 					
 					if (Difficulty == DifficultyLevel.Difficult) {
-						asd.Energy *= 1.3f;
+						unit.Energy *= 1.3f;
 					}
 					if (Difficulty == DifficultyLevel.TrueMaster) {
-						asd.Energy *= 1.4f;
+						unit.Energy *= 1.4f;
 					}
 					
-					asd.AI.AlreadyMoved = false;
-					asd.AI.ShouldNowAttack = false;
+					unit.AI.AlreadyMoved = false;
+					unit.AI.ShouldNowAttack = false;
 				}
 
 				// This check covers units of every owner and runs after the refill, so a paralyzed
 				// enemy unit ends with 0 energy even though it was just refilled.
-				if (asd.Paralyzed == true) {
-					asd.Energy = 0f;
+				if (unit.Paralyzed == true) {
+					unit.Energy = 0f;
 				}
 			}
 			
@@ -501,22 +501,22 @@ namespace SacculusStrategy
 		/// </summary>
 		void ResetAI()
 		{
-			double delka;
+			double distance;
 			
-			foreach (Unit asd in Units)
+			foreach (Unit unit in Units)
 			{
-				if (asd.Owner == Unit.ENEMY)
+				if (unit.Owner == Unit.ENEMY)
 				{
-					asd.AI.AlreadyMoved = false;
+					unit.AI.AlreadyMoved = false;
 					
-					foreach (Unit asd2 in Units) {
-						if (asd2.Owner == Unit.PLAYER) {
+					foreach (Unit playerUnit in Units) {
+						if (playerUnit.Owner == Unit.PLAYER) {
 							// Distance between node coordinates. For example, dx 5 and dy 6 give
 							// about 7.81, which is within range, while dx 6 and dy 6 give about
 							// 8.49, which is not.
-							delka = Math.Sqrt(Math.Pow(Math.Abs(asd2.onNode.X - asd.onNode.X), 2) + Math.Pow(Math.Abs(asd2.onNode.Y - asd.onNode.Y), 2));
-							if (delka < 8.0) {
-								asd.AI.AlreadyMoved = true;
+							distance = Math.Sqrt(Math.Pow(Math.Abs(playerUnit.onNode.X - unit.onNode.X), 2) + Math.Pow(Math.Abs(playerUnit.onNode.Y - unit.onNode.Y), 2));
+							if (distance < 8.0) {
+								unit.AI.AlreadyMoved = true;
 								break;
 							}
 						}
@@ -535,21 +535,21 @@ namespace SacculusStrategy
 		{
 			AIMap = new List<List<Node>>();
 			int y = 0;
-			Node asdnode;
+			Node copy;
 			
 			foreach (List<Node> childlist in Map) {
 				AIMap.Add(new List<Node>());
-				foreach (Node asd in childlist) {
+				foreach (Node node in childlist) {
 					// Each node is cloned so that changes made to AIMap, such as the occupancy
 					// flags set below, never reach the live map.
-					asdnode = asd.Clone();     // clone everything
-					if (asdnode.Occupied) {    // if necessary, change the data so that it is in alignment with AI rules
+					copy = node.Clone();     // clone everything
+					if (copy.Occupied) {    // if necessary, change the data so that it is in alignment with AI rules
 						// On an occupied node, the copy records whether the occupant belongs to
 						// player 0. This flag is only filled in for occupied nodes and keeps its
 						// cloned value on the others.
-						asdnode.AI_OccupiedByPlayer = OccupiedBy(asd).Owner == Unit.PLAYER; 
+						copy.AI_OccupiedByPlayer = OccupiedBy(node).Owner == Unit.PLAYER; 
 					}
-					AIMap[y].Add(asdnode); // put into final maps that are subject to AI manipulation
+					AIMap[y].Add(copy); // put into final maps that are subject to AI manipulation
 				}
 				y++;
 			}
