@@ -281,16 +281,16 @@ namespace SacculusStrategy {
                 DeshroudByUnit(u);
             }
         }
-        private void ChangeOwnership(Unit ude, int newowner)
+        private void ChangeOwnership(Unit unit, int newowner)
         {
-            ude.Owner = newowner;
+            unit.Owner = newowner;
             // Only a unit that passes to player 0 lifts fog; the fog a previous owner lifted stays
             // uncovered.
-            if (ude.Owner == Unit.PLAYER)
+            if (unit.Owner == Unit.PLAYER)
             {
-                DeshroudByUnit(ude);
+                DeshroudByUnit(unit);
             }
-            TriggerEvents("OWNERSHIPCHANGED", ude);
+            TriggerEvents("OWNERSHIPCHANGED", unit);
         }
         private void SpawnUnit(string type, int owner, Microsoft.Xna.Framework.Point point, AIType ai, string name)
         {
@@ -373,10 +373,10 @@ namespace SacculusStrategy {
             }
             for (int v = 0; v < SAVELOADPOSITIONS; v++)
             {
-                string pictureName = path + "Savegame" + v.ToString() + ".sav";
-                if (File.Exists(pictureName))
+                string fileName = path + "Savegame" + v.ToString() + ".sav";
+                if (File.Exists(fileName))
                 {
-                    string contents = File.ReadAllText(pictureName);
+                    string contents = File.ReadAllText(fileName);
                     // Lines are split on "\r\n" or "\n" to match what StringBuilder.AppendLine
                     // writes on Windows or Linux.
                     string[] lines = contents.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
@@ -385,7 +385,7 @@ namespace SacculusStrategy {
                     // list.
                     try
                     {
-                        SaveLoadPositions.Add(new SaveLoadPosition(lines[0], lines[1], lines[2], contents, Texture2D.FromFile(graphics.GraphicsDevice, pictureName + ".png")));
+                        SaveLoadPositions.Add(new SaveLoadPosition(lines[0], lines[1], lines[2], contents, Texture2D.FromFile(graphics.GraphicsDevice, fileName + ".png")));
                     }
                     catch
                     {
@@ -503,14 +503,10 @@ namespace SacculusStrategy {
             // Renders a frame first so the back buffer holds the current game view rather than a
             // stale one.
             Draw(new GameTime());
-            // The rendered frame comes from resolving the back buffer right after Draw; the
-            // screenShot texture is created and disposed without being used.
-            using (Texture2D screenShot = new Texture2D(graphics.GraphicsDevice, graphics.GraphicsDevice.PresentationParameters.BackBufferWidth, graphics.GraphicsDevice.PresentationParameters.BackBufferHeight))
-            {
-                ResolveTexture2D resolveTexture = new ResolveTexture2D(graphics.GraphicsDevice, graphics.GraphicsDevice.PresentationParameters.BackBufferWidth, graphics.GraphicsDevice.PresentationParameters.BackBufferHeight, 1, SurfaceFormat.Color);
-                graphics.GraphicsDevice.ResolveBackBuffer(resolveTexture);
-                return resolveTexture;
-            }
+            // The rendered frame comes from resolving the back buffer right after Draw.
+            ResolveTexture2D resolveTexture = new ResolveTexture2D(graphics.GraphicsDevice, graphics.GraphicsDevice.PresentationParameters.BackBufferWidth, graphics.GraphicsDevice.PresentationParameters.BackBufferHeight, 1, SurfaceFormat.Color);
+            graphics.GraphicsDevice.ResolveBackBuffer(resolveTexture);
+            return resolveTexture;
         }
 
         private void AddAchievement(string achievetype)
