@@ -164,10 +164,10 @@ namespace SacculusStrategy
                   o.Completed = true;
             if ((Attribute[0] == "Unit"))
             {
-              // A unit entry has the form [key=value,key=value,...]. A piece without '=' belongs to
+              // A unit entry has the form {key=value,key=value,...}. A piece without '=' belongs to
               // the value before it, so a name may contain commas. Values cannot contain '=', and a
               // repeated key throws while adding to the dictionary.
-              string data = Attribute[1].Substring(1, Attribute[1].Length - 2); // get rid of [ ]
+              string data = Attribute[1].Substring(1, Attribute[1].Length - 2); // get rid of { }
               string[] param = data.Split(','); // now get all unit's atributes
               Dictionary<string, string> UnitAttribs = new Dictionary<string, string>();
               string lastKey = null;
@@ -183,10 +183,10 @@ namespace SacculusStrategy
               u.Energy = int.Parse(UnitAttribs["Energy"]);
               u.HP = int.Parse(UnitAttribs["HP"]);
               u.LeadershipValue = int.Parse(UnitAttribs["LeadershipValue"]);
-              u.IsLeader = (UnitAttribs["IsLeader"] == "1") ? true : false;
-              u.P_Parasited = (UnitAttribs["Parasited"] == "1") ? true : false;
-              u.P_Immune = (UnitAttribs["PImmune"] == "1") ? true : false;
-              u.P_Visible = (UnitAttribs["PVisible"] == "1") ? true : false;
+              u.IsLeader = UnitAttribs["IsLeader"] == "1";
+              u.P_Parasited = UnitAttribs["Parasited"] == "1";
+              u.P_Immune = UnitAttribs["PImmune"] == "1";
+              u.P_Visible = UnitAttribs["PVisible"] == "1";
               u.P_InfectionTurns = int.Parse(UnitAttribs["PInfectionTurns"]);
               u.P_Severity = int.Parse(UnitAttribs["PSeverity"]);
               u.P_ImmunityEndsIn = int.Parse(UnitAttribs["PImmunityEndsIn"]);
@@ -200,8 +200,8 @@ namespace SacculusStrategy
               }
               // Paralysis flags are stored as "True" and "False", while the other flags use "1"
               // and "0".
-              u.Paralyzed = (UnitAttribs["Paralysed"] == "True") ? true : false;
-              u.ShouldEndParalysis = (UnitAttribs["ShouldEndParalysis"] == "True") ? true : false;
+              u.Paralyzed = UnitAttribs["Paralysed"] == "True";
+              u.ShouldEndParalysis = UnitAttribs["ShouldEndParalysis"] == "True";
 
 
               SpawnUnit(u);
@@ -366,7 +366,7 @@ namespace SacculusStrategy
           if (dif < 4)
             heal = dif;
           victim.HP += heal;
-          string addithing = "";
+          string healText = "";
           bool savedVictim = false;
           // Healing also lifts paralysis, with full energy restored, and removes the parasite.
           // When no HP was missing, the text reads "Healing done".
@@ -382,14 +382,14 @@ namespace SacculusStrategy
             savedVictim = true;
           }
           if (heal > 0)
-            addithing = "Healing ( + " + heal + " )";
+            healText = "Healing ( + " + heal + " )";
           else if (savedVictim)
-            addithing = "Healing done";
+            healText = "Healing done";
 
-          if (addithing != "")
+          if (healText != "")
           {
             Animation ad = new Animation(AnimType.Fadetext, null, new Rectangle(victim.onNode.X, victim.onNode.Y, 0, 0), DateTime.Now, DateTime.Now.AddSeconds(2), 2);
-            ad.TextData = addithing;
+            ad.TextData = healText;
             ad.Color = Color.Lime;
             SimultaneousAnimations.Add(ad);
           }
@@ -502,10 +502,10 @@ namespace SacculusStrategy
 
     public void MeleeDamage()
     {
-      string fourthbebut = "SWORDHI";
+      string swordSound = "SWORDHI";
       int range_from = 2, range_to = 9;
-      int wheelSoundN = rgen.Next(range_from, range_to + 1);
-      Play(fourthbebut + wheelSoundN.ToString());
+      int swordSoundNumber = rgen.Next(range_from, range_to + 1);
+      Play(swordSound + swordSoundNumber.ToString());
       
       int AttackDamage = DealDamage(MovingUnit, afterMovementAttack, MovingUnit.Type.AttackStrength);
       afterMovementAttack.HP -= AttackDamage;
@@ -518,12 +518,9 @@ namespace SacculusStrategy
       {
         if (s.Name == "Paralyses")
         {
-          string force = "Paralyzed ( - " + (AttackDamage).ToString() + " )";
-          Color kotcol = Color.Orange;
-
           afterMovementAttack.Paralyzed = true;
 
-          Fadetext(afterMovementAttack.onNode, 2, force, kotcol);
+          Fadetext(afterMovementAttack.onNode, 2, "Paralyzed ( - " + AttackDamage.ToString() + " )", Color.Orange);
 
           damageReplaced = true;
         }
@@ -687,13 +684,13 @@ namespace SacculusStrategy
       if (target.Type.Name == "Fire Elemental")
         if (unit.Type.Name == "Red Battlemage" || unit.Type.Name == "Fire Elemental")
           attackStrength *= 0.3f;
-      float owna = (float)unit.HP / unit.Type.MaxLife;
-      if (owna < 0.1f)
-        owna = 0.1f;
+      float healthRatio = (float)unit.HP / unit.Type.MaxLife;
+      if (healthRatio < 0.1f)
+        healthRatio = 0.1f;
       // Scales damage by the attacker's own health: 1 + log10(HP/MaxLife). Full health gives x1,
       // half health about x0.70, and a tenth or less gives 0, because the ratio is clamped at 0.1
       // and log10(0.1) is -1.
-      attackStrength *= 1f + (float)Math.Log10(owna);
+      attackStrength *= 1f + (float)Math.Log10(healthRatio);
       // Random spread of x0.5 to x1.5. Strength 10 at full health on Normal difficulty lands
       // between 5 and 15 before leadership is added.
       attackStrength *= (float)(rgen.NextDouble() + 0.5);
