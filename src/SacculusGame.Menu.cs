@@ -201,13 +201,13 @@ namespace SacculusStrategy
                 // whenever no level is under the mouse.
                 LevelSelected = null;
                 int y = 30;
-                int cIndex2 = 0;
+                int levelsListed = 0;
                 foreach (var lvl in Campaign)
                 {
                     Rectangle r = new Rectangle(600, y, 400, 50);
                     // At most 11 counted levels are listed, and never more than LevelsDisplayed.
                     // Rows past the limit get no slot and leave no gap.
-                    if (cIndex2 < LevelsDisplayed && cIndex2 < 11)
+                    if (levelsListed < LevelsDisplayed && levelsListed < 11)
                     {
                         if (IsMouseOver(r))
                         {
@@ -226,7 +226,7 @@ namespace SacculusStrategy
                         spriteBatch.DrawString(fontNormal, lvl.Name, new Vector2(r.X + 40, r.Y + 13), Color.Black);
                         // Interludes are shown but do not use up an unlocked slot, so an interlude
                         // is listed together with the level that follows it.
-                        if (!lvl.ID.StartsWith("INTERLUDE")) cIndex2++;
+                        if (!lvl.ID.StartsWith("INTERLUDE")) levelsListed++;
                         y += 50;
                     }
                 }
@@ -237,8 +237,7 @@ namespace SacculusStrategy
             {
                 spriteBatch.Draw(imageBetweenLevels, ScreenRectangle, Color.White);
                 DrawMultiLine(fontVerdana, presentLevel.StoryText, new Rectangle(10, 460, 984, 250), Color.White);
-                DateTime dtn = DateTime.Now;
-                TimeSpan ts = dtn.Subtract(getIntoRealLevelNow);
+                TimeSpan ts = DateTime.Now.Subtract(getIntoRealLevelNow);
                 // Progress is the elapsed share of the voiceover's length. For a 40 s narration,
                 // 10 s in gives 0.25, drawn as a bar 256 px wide.
                 float percent = (float)(ts.TotalSeconds / getIntoRealLevelOn.Subtract(getIntoRealLevelNow).TotalSeconds);
@@ -255,7 +254,7 @@ namespace SacculusStrategy
                     }
                     spriteBatch.DrawString(fontNormal, "Left click to continue", new Vector2(50, rectEasyDifficulty.Y + 8), Color.White);
                 }
-                FillRectangle(new Rectangle(0, 765, (int)(percent * 1024), 3), Color.White);
+                FillRectangle(new Rectangle(0, 765, (int)(percent * CONST_ScreenWidth), 3), Color.White);
                 // The mute icon is bright only while the player volume equals the configured voice
                 // volume. Any other value is drawn as muted.
                 if (MediaPlayer.Volume == CONFIGURATION_VoiceVolume)
