@@ -501,7 +501,7 @@ namespace SacculusStrategy
 		/// </summary>
 		void ResetAI()
 		{
-			double distance;
+			double delka;
 			
 			foreach (Unit unit in Units)
 			{
@@ -514,8 +514,8 @@ namespace SacculusStrategy
 							// Distance between node coordinates. For example, dx 5 and dy 6 give
 							// about 7.81, which is within range, while dx 6 and dy 6 give about
 							// 8.49, which is not.
-							distance = Math.Sqrt(Math.Pow(Math.Abs(playerUnit.onNode.X - unit.onNode.X), 2) + Math.Pow(Math.Abs(playerUnit.onNode.Y - unit.onNode.Y), 2));
-							if (distance < 8.0) {
+							delka = Math.Sqrt(Math.Pow(Math.Abs(playerUnit.onNode.X - unit.onNode.X), 2) + Math.Pow(Math.Abs(playerUnit.onNode.Y - unit.onNode.Y), 2));
+							if (delka < 8.0) {
 								unit.AI.AlreadyMoved = true;
 								break;
 							}

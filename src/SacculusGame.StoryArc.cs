@@ -324,8 +324,8 @@ namespace SacculusStrategy
                         // WAITFOR 14000 checked at 13200 ms elapsed waits 800 ms more. If the mark
                         // has already passed, the target lands in the past and the next command
                         // runs in the same frame.
-                        NewSceneCommandAt = (DateTime.Now).AddMilliseconds( (double) 
-                                (SC.EndAfter - (int)(DateTime.Now - Start).TotalMilliseconds));
+                        NewSceneCommandAt = DateTime.Now.AddMilliseconds(
+                                SC.EndAfter - (int)(DateTime.Now - Start).TotalMilliseconds);
                         break;
                     case "IMAGE":
                         Scenes.Add(new Scene(SC.Image, SC.StartAt.X, SC.StartAt.Y, SC.Size.X, SC.Size.Y, SC.Alpha));

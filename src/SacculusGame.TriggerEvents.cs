@@ -785,9 +785,9 @@ namespace SacculusStrategy
                 // assumes OccupiedBy returns a unit whenever Occupied is true.
                 if (deshrouded.Occupied)
                 {
-                    Unit units = OccupiedBy(deshrouded);
-                    if (units.Owner == Unit.GAIA)
-                        ChangeOwnership(units, 0);
+                    Unit unit = OccupiedBy(deshrouded);
+                    if (unit.Owner == Unit.GAIA)
+                        ChangeOwnership(unit, 0);
                 }
 
                 if (presentLevel.ID == "WHIRLWELL")
