@@ -35,9 +35,9 @@ namespace SacculusStrategy
                     // an Idle one searches 0, so it only reacts to an enemy it can reach at no
                     // cost.
                     float initiativeFactor = 1;                    //How much of the theoretical AR should be used for traveling
-                    List<Node> actionsTakenByEnemy = new List<Node>(); //Nodes where AR was spent by the opponent
+                    List<Node> pathToOpponent = new List<Node>(); //Nodes on the way to the nearest opponent
 
-                    Node opponentUnit = null;
+                    Node opponentNode = null;
                     //0. setting initiative factor
                     if (unit.AI.Aitype == AIType.Idle)
                     {
@@ -72,7 +72,7 @@ namespace SacculusStrategy
 
                     // This assignment is overwritten by the out parameter below. The list is only
                     // valid after FindNearestEnemy returns.
-                    actionsTakenByEnemy = null;
+                    pathToOpponent = null;
 
                     //Special case: in the Novan Yalow campaign, any type of unit apart from the Oasis Guardian attacks the player free for all
                     if (presentLevel.ID == "NOVANYALO" && unit.Name != "Oasis Guardian")
@@ -83,13 +83,13 @@ namespace SacculusStrategy
                     }
 
 
-                    opponentUnit = FindNearestEnemy(AIMap, unit.onNode, unit, limitAR,
-                        out actionsTakenByEnemy, out arNeeded, true);
+                    opponentNode = FindNearestEnemy(AIMap, unit.onNode, unit, limitAR,
+                        out pathToOpponent, out arNeeded, true);
 
                     // arNeeded of -1 is the search's signal that no opponent lies within limitAR.
                     // In that case the unit does nothing this call and the loop goes on to the
                     // next unit.
-                    if (opponentUnit != null && arNeeded != -1)/*Meaning a enemy unit can be reached whithin*/
+                    if (opponentNode != null && arNeeded != -1)/*Meaning a enemy unit can be reached whithin*/
                     {                                    /*the AIs provocation level */
                         // This starts at the unit's own node, so if step 3 finds no affordable
                         // node, the comparison at the end of step 3 sees no move.
@@ -99,16 +99,16 @@ namespace SacculusStrategy
                         //1. if unit has range and no move is needed: Shoot (no move)
                         if (unit.Type.RangedAttackRange != -1 && //if ranged unit (actually no melee unit should stand here)
                             unit.Energy >= unit.Type.AttackCost && //with enough energy
-                            IsInVisualRange(AIMap, unit.onNode, opponentUnit, unit.Type.RangedAttackRange)) //and the enemy in visual range
+                            IsInVisualRange(AIMap, unit.onNode, opponentNode, unit.Type.RangedAttackRange)) //and the enemy in visual range
                         {
                             // On this level, the opponent standing on node (10,15) is never shot
                             // at from range. In that case control falls through to the camping and
                             // melee steps instead.
-                            if (!(presentLevel.ID == "NOVANYALO" && opponentUnit.X == 10 && opponentUnit.Y == 15))//To spare the easter egg character... to death
+                            if (!(presentLevel.ID == "NOVANYALO" && opponentNode.X == 10 && opponentNode.Y == 15))//To spare the easter egg character... to death
                             {
                                 lock (mutex)
                                 {
-                                    AIThreadResult = new AIThreadResultStruct(true, false, true, null, unit, null, opponentUnit, true);
+                                    AIThreadResult = new AIThreadResultStruct(true, false, true, null, unit, null, opponentNode, true);
                                 }
                                 return;
                             }
@@ -120,7 +120,7 @@ namespace SacculusStrategy
                         {
                             // A path count of 1 means the target is adjacent. The unit is also
                             // within one field of (10,15) on both axes.
-                            if (actionsTakenByEnemy.Count == 1 && Math.Abs(unit.onNode.X - 10) <= 1 && Math.Abs(unit.onNode.Y - 15) <= 1)
+                            if (pathToOpponent.Count == 1 && Math.Abs(unit.onNode.X - 10) <= 1 && Math.Abs(unit.onNode.Y - 15) <= 1)
                             {
                                 // The two diagonal positions (9,16) and (11,16) cost 1.42 times
                                 // the walk difficulty, which approximates a diagonal step. For
@@ -144,11 +144,11 @@ namespace SacculusStrategy
                         #endregion
                         #region 2.stay-attack
                         //2. if melee ready to strike: attack (no move)
-                        if (actionsTakenByEnemy.Count == 1 && unit.Type.RangedAttackRange == -1 && unit.Energy >= unit.Type.AttackCost)
+                        if (pathToOpponent.Count == 1 && unit.Type.RangedAttackRange == -1 && unit.Energy >= unit.Type.AttackCost)
                         {
                             lock (mutex)
                             {
-                                AIThreadResult = new AIThreadResultStruct(true, false, true, null, unit, null, opponentUnit, false);
+                                AIThreadResult = new AIThreadResultStruct(true, false, true, null, unit, null, opponentNode, false);
                             }
                             return;
 
@@ -161,11 +161,11 @@ namespace SacculusStrategy
                         #region 3.move-do-action
                         //3. if enemy accessable: traverse and possibly strike 
 
-                        foreach (Node node in actionsTakenByEnemy)
+                        foreach (Node node in pathToOpponent)
                         {
                             //a move is needed, check if attacking is possible from this node
                             if (unit.Type.RangedAttackRange != -1 && unit.Energy - node.AG >= unit.Type.AttackCost &&
-                                IsInVisualRange(AIMap, node, opponentUnit, unit.Type.RangedAttackRange))
+                                IsInVisualRange(AIMap, node, opponentNode, unit.Type.RangedAttackRange))
                             {
                                 lock (mutex)
                                 {
@@ -175,7 +175,7 @@ namespace SacculusStrategy
                             }
                             // The path ends on the opponent's own node. The unit must never move
                             // onto it, so the walk stops here.
-                            if (node == opponentUnit)
+                            if (node == opponentNode)
                             {
                                 break;
                             }
@@ -700,9 +700,9 @@ namespace SacculusStrategy
             int x = rectRealMiniMap.X;
             int y = rectRealMiniMap.Y;
             DrawRectangle(rectRealMiniMap, Color.Black, 1);//Outer border
-            // 26 by 16 is treated as the main view's size in fields. The frame is scaled by
+            // SCREENWIDTH by SCREENHEIGHT is the main view's size in fields. The frame is scaled by
             // pixelratio and then clipped to the minimap rectangle below.
-            Rectangle windowbound = new Rectangle(x + (int)(StartingAtFieldX * pixelratio), y + (int)(pixelratio * StartingAtFieldY), (int)(26 * pixelratio), (int)(16 * pixelratio));
+            Rectangle windowbound = new Rectangle(x + (int)(StartingAtFieldX * pixelratio), y + (int)(pixelratio * StartingAtFieldY), (int)(SCREENWIDTH * pixelratio), (int)(SCREENHEIGHT * pixelratio));
             if (windowbound.X < rectRealMiniMap.X)
             {
                 windowbound.Width = windowbound.Width - (rectRealMiniMap.X - windowbound.X);

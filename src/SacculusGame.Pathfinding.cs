@@ -139,7 +139,7 @@ namespace SacculusStrategy
 
             if (u != null)
             {
-                FloodFill2(u.onNode, u, u.Energy);
+                FloodFill(u.onNode, u, u.Energy);
             }
 
             if (u != null && u.Energy >= u.Type.AttackCost)
@@ -294,15 +294,15 @@ namespace SacculusStrategy
         /// </summary>
         public void FieldOfVision(Node visibleFrom, int visibleTo, bool reach, Unit caster)
         {
-            int circleTemp = 15;
+            int rayRadius = 15;
             // Each pass covers one position along all four edges of the square, so 31 passes sweep
             // the whole border.
-            for (int i = 0; i < circleTemp * 2 + 1; i++)
+            for (int i = 0; i < rayRadius * 2 + 1; i++)
             {
-                LOS(BresenhamLine(Map, visibleFrom.X, visibleFrom.X - circleTemp + i, visibleFrom.Y, visibleFrom.Y - circleTemp), visibleTo, reach, caster);
-                LOS(BresenhamLine(Map, visibleFrom.X, visibleFrom.X - circleTemp + i, visibleFrom.Y, visibleFrom.Y + circleTemp), visibleTo, reach, caster);
-                LOS(BresenhamLine(Map, visibleFrom.X, visibleFrom.X - circleTemp, visibleFrom.Y, visibleFrom.Y - circleTemp + i), visibleTo, reach, caster);
-                LOS(BresenhamLine(Map, visibleFrom.X, visibleFrom.X + circleTemp, visibleFrom.Y, visibleFrom.Y - circleTemp + i), visibleTo, reach, caster);
+                LOS(BresenhamLine(Map, visibleFrom.X, visibleFrom.X - rayRadius + i, visibleFrom.Y, visibleFrom.Y - rayRadius), visibleTo, reach, caster);
+                LOS(BresenhamLine(Map, visibleFrom.X, visibleFrom.X - rayRadius + i, visibleFrom.Y, visibleFrom.Y + rayRadius), visibleTo, reach, caster);
+                LOS(BresenhamLine(Map, visibleFrom.X, visibleFrom.X - rayRadius, visibleFrom.Y, visibleFrom.Y - rayRadius + i), visibleTo, reach, caster);
+                LOS(BresenhamLine(Map, visibleFrom.X, visibleFrom.X + rayRadius, visibleFrom.Y, visibleFrom.Y - rayRadius + i), visibleTo, reach, caster);
             }
             // Ray casting can mark tiles past the range along some rays, so each marked tile is
             // checked again with its own direct line and cleared if out of range.
@@ -456,7 +456,7 @@ namespace SacculusStrategy
         /// Marks every tile the unit can walk to within UnitEnergy as Reachable, and for melee
         /// units the tiles it could attack.
         /// </summary>
-        private void FloodFill2(Node node, Unit u, float UnitEnergy)
+        private void FloodFill(Node node, Unit u, float UnitEnergy)
         {
             #region VariablesToControlPathfinding
             List<Node> unvisited = new List<Node>(); 
@@ -495,7 +495,7 @@ namespace SacculusStrategy
                 neighbours.Add(new SearchedNode(Map[curNode.X + 1][curNode.Y + 1], true));
                 #endregion 
                 // node_moving_cost stands for moving to that node
-                float node_moving_cost, node_diag_multiplier;
+                float node_moving_cost, node_step_cost;
                 foreach (SearchedNode neighbour in neighbours)
                 {
                
@@ -509,17 +509,17 @@ namespace SacculusStrategy
 
                         node_moving_cost = curNode.AG;
 
-                        if (neighbour.Diagonal) node_diag_multiplier = neighbour.N.GetWalkDifficulty(u) * 1.42f;
-                        else node_diag_multiplier = neighbour.N.GetWalkDifficulty(u);
+                        if (neighbour.Diagonal) node_step_cost = neighbour.N.GetWalkDifficulty(u) * 1.42f;
+                        else node_step_cost = neighbour.N.GetWalkDifficulty(u);
 
-                        node_moving_cost += node_diag_multiplier;
+                        node_moving_cost += node_step_cost;
 
 #region AttackRangeDisplaying
                         {
                             // Attack marking uses the cost to stand on curNode, since the attack
                             // is made from there. Example: curNode AG 4, AttackCost 2 and energy 7
                             // marks the neighbour.
-                            if (u.Type.RangedAttackRange == -1 && UnitEnergy > node_moving_cost - node_diag_multiplier + u.Type.AttackCost)
+                            if (u.Type.RangedAttackRange == -1 && UnitEnergy > node_moving_cost - node_step_cost + u.Type.AttackCost)
                             {
                                 neighbour.N.ReachableAttack = true;
                             }
