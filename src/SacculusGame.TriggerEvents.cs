@@ -370,8 +370,7 @@ namespace SacculusStrategy
                                     {
                                         // ForceSpawnUnit is used because all six units target the
                                         // same node.
-                                        Unit newUnit = new Unit("Fallen Warrior", UnitTypes["Skeleton"], Map[10][27], 0);
-                                        ForceSpawnUnit(newUnit);
+                                        ForceSpawnUnit(new Unit("Fallen Warrior", UnitTypes["Skeleton"], Map[10][27], 0));
                                     }
                                     Objects.Remove(obj);
                                         InvokeDialogue(ReturnDialogue("7-SPELL", movedUnit));
@@ -552,8 +551,7 @@ namespace SacculusStrategy
                         if (TutorialProgress == 3 && !Map[26][11].Occupied && !Map[27][11].Occupied) // pokud nejsou vypuštěni všichni nepřátelé v ostrovní chodbě
                         {
                             TutorialProgress = 4;
-                            Unit newUnit = new Unit("Master Healer", UnitTypes["Master Healer"], Map[20][6], 0);
-                            ForceSpawnUnit(newUnit);
+                            ForceSpawnUnit(new Unit("Master Healer", UnitTypes["Master Healer"], Map[20][6], 0));
                             SayBox = "You can now see a Master Healer join your squad. Not only can Master Healer refill your units' life points, it can also activate the portal on the peninsula to the West. The portal stone is guarded by enemy fighters. Before the fight begins, you can save your game using F4. Then kill the enemies.";
                         }
 

@@ -56,11 +56,9 @@ namespace SacculusStrategy
                 P_Immune = true;
                 P_ImmunityEndsIn = int.MaxValue;
             }
-            // The closing brace on the next line ends the constructor; the if covers only the
-            // leader assignment.
             if (type.Name == "Paladin")
                 IsLeader = true;
-            }
+        }
         /// <summary>
         /// Same setup as the constructor above, plus the AI behaviour type.
         /// </summary>

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace SacculusStrategy.Tests
 {
-    /// <summary>The rules the jobs rest on: paths, damage, parasites, paralysis, leadership, map edges.</summary>
+    /// <summary>The rules the game rests on: paths, damage, parasites, paralysis, leadership, map edges.</summary>
     [Collection("Game")]
     public class RulesTests
     {
