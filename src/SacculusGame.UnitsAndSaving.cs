@@ -352,7 +352,7 @@ namespace SacculusStrategy {
             {
                 // A missing or unreadable achievements file counts as no achievements, not as an
                 // error.
-                achievements = System.IO.File.ReadAllText(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create) + "/Sacculus The Wargame/Achievements.dat");
+                achievements = System.IO.File.ReadAllText(AppDataPath + "Achievements.dat");
             }
             catch
             {
@@ -366,7 +366,7 @@ namespace SacculusStrategy {
             foreach (SaveLoadPosition position in SaveLoadPositions)
                 if (position.Image != null && position.Image != imageMainMenu) position.Image.Dispose();
             SaveLoadPositions.Clear();
-            string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create) + "/Sacculus The Wargame/Saves/";
+            string path = AppDataPath + "Saves/";
             if (!Directory.Exists(path))
             {
                 Directory.CreateDirectory(path);
@@ -481,7 +481,7 @@ namespace SacculusStrategy {
 
                 }
             }
-            string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create) + "/Sacculus The Wargame/Saves/";
+            string path = AppDataPath + "Saves/";
             string fileName = path + "Savegame" + SaveLoadStruct.Slot.ToString() + ".sav";
             File.WriteAllText(fileName, contents.ToString());
             // The screenshot is taken on the menu click before the dialogue opens, so it shows the
@@ -515,7 +515,7 @@ namespace SacculusStrategy {
             
             try
             {
-                achievements = System.IO.File.ReadAllText(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create) + "/Sacculus The Wargame/Achievements.dat");
+                achievements = System.IO.File.ReadAllText(AppDataPath + "Achievements.dat");
             }
             catch
             {
@@ -529,7 +529,7 @@ namespace SacculusStrategy {
                 // what was just read from disk, not from Achievements.
                 Achievements = Achievements + ":" + achievetype + ":";
                 achievements = achievements + ":" + achievetype + ":";
-                System.IO.File.WriteAllText(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create) + "/Sacculus The Wargame/Achievements.dat", achievements);
+                System.IO.File.WriteAllText(AppDataPath + "Achievements.dat", achievements);
             }
         }
 
